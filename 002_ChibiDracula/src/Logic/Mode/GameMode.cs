@@ -1,0 +1,7 @@
+namespace ChibiDracula.Logic.Mode
+{
+    enum GameMode
+    {
+        Campaign
+    }
+}

@@ -1,0 +1,210 @@
+using System;
+using ChibiDracula.Logic.Stage;
+using Quasar.Global;
+using Quasar.Xml.Tiled;
+
+namespace ChibiDracula.Logic.Path;
+
+internal class LevelPaths
+{
+    		private SpatialAStar<CellPath, SearchParameters> aStar;
+
+		private CellPath[,] cellPaths;
+
+        	public System.Collections.Generic.List<Int2> GetPath(Int2 start, Int2 finish)
+		{
+			System.Collections.Generic.List<Int2> path = aStar.Search(start, finish, SearchParameters.Walkable);
+			if (path == null)
+			{
+				path = new System.Collections.Generic.List<Int2>();
+				path.Add(start);
+			}
+			if (path.Count <= 1)
+			{
+				return path;
+			}
+			if (path.Count > 1 && path[0] == start)
+			{
+				Int2 p = path[1];
+				Microsoft.Xna.Framework.Vector2 vector = p.ToVector2() - start.ToVector2();
+				float distance = vector.LengthSquared();
+				p = path[1];
+				vector = p.ToVector2() - path[0].ToVector2();
+				float distance2 = vector.LengthSquared();
+				if (distance < distance2)
+				{
+					path.RemoveAt(0);
+				}
+			}
+			System.Collections.Generic.List<Int2> optimized = new System.Collections.Generic.List<Int2>(path.Count);
+			optimized.Add(path[0]);
+			for (int i = 0; i < path.Count - 1; )
+			{
+				bool added = false;
+				for (int j = path.Count - 1; j > i && !added; j--)
+				{
+					if (path[i] != path[j] && TryTileCast(path[i], path[j], viewOnly: false))
+					{
+						optimized.Add(path[j]);
+						i = j;
+						added = true;
+					}
+				}
+			}
+			path = ((optimized.Count < path.Count) ? optimized : path);
+			return path;
+		}
+
+		public void UpdatePaths(Int2 lowerLeft, Int2 topRight, CellType type)
+		{
+			for (int i = lowerLeft.X; i < topRight.X; i++)
+			{
+				for (int j = lowerLeft.Y; j < topRight.Y; j++)
+				{
+					cellPaths[i, j].Type = type;
+				}
+			}
+		}
+
+		public bool TileValidAndEmpty(Int2 tile, SearchParameters param)
+		{
+			if (!GameMath.Between(0, cellPaths.GetLength(0) - 1, tile.X) || !GameMath.Between(0, cellPaths.GetLength(1) - 1, tile.Y))
+			{
+				return false;
+			}
+			return cellPaths[tile.X, tile.Y].IsWalkable(param);
+		}
+
+		public bool TryTileCast(Int2 source, Int2 destination, bool viewOnly)
+		{
+			if (source == destination)
+			{
+				return true;
+			}
+			bool steep = Math.Abs(destination.Y - source.Y) > Math.Abs(destination.X - source.X);
+			int tox = source.X;
+			int tour = destination.X;
+			int tiy = source.Y;
+			int toy = destination.Y;
+			if (steep)
+			{
+				int t = tox;
+				tox = tiy;
+				tiy = t;
+				t = tour;
+				tour = toy;
+				toy = t;
+			}
+			if (tox > tour)
+			{
+				int t = tox;
+				tox = tour;
+				tour = t;
+				t = tiy;
+				tiy = toy;
+				toy = t;
+			}
+			int deltax = tour - tox;
+			int deltay = Math.Abs(toy - tiy);
+			SearchParameters p = (viewOnly ? SearchParameters.Viewable : SearchParameters.Walkable);
+			if (tox == tour)
+			{
+				int sx = tox;
+				for (int i = Math.Min(tiy, toy); i != Math.Max(tiy, toy); i++)
+				{
+					if (!TileValidAndEmpty(new Int2(steep ? i : sx, steep ? sx : i), p))
+					{
+						return false;
+					}
+				}
+			}
+			else if (deltax == deltay)
+			{
+				int sy = tiy;
+				int ystep = ((tiy < toy) ? 1 : (-1));
+				for (int sx = tox; sx < tour; sx++)
+				{
+					if (sx != tox && !TileValidAndEmpty(new Int2(sx, sy), p))
+					{
+						return false;
+					}
+					bool isValidAndFree = TileValidAndEmpty(new Int2(sx, sy + ystep), p);
+					bool isValidAndFree2 = TileValidAndEmpty(new Int2(sx + 1, sy), p);
+					if (viewOnly)
+					{
+						if (!isValidAndFree && !isValidAndFree2)
+						{
+							return false;
+						}
+					}
+					else if (!isValidAndFree || !isValidAndFree2)
+					{
+						return false;
+					}
+					sy += ystep;
+				}
+			}
+			else
+			{
+				float error = 0f;
+				float deltaerr = Math.Abs((float)deltay / (float)deltax);
+				int ystep = ((tiy < toy) ? 1 : (-1));
+				int sy = tiy;
+				for (int sx = tox; sx != tour; sx++)
+				{
+					if (sx != tox && !TileValidAndEmpty(new Int2(steep ? sy : sx, steep ? sx : sy), p))
+					{
+						return false;
+					}
+					if (error >= 0.1f && !TileValidAndEmpty(new Int2(steep ? sy + ystep : sx, steep ? sx : sy + ystep), p))
+					{
+						return false;
+					}
+					if (error <= -0.1f && !TileValidAndEmpty(new Int2(steep ? sy - ystep : sx, steep ? sx : sy - ystep), p))
+					{
+						return false;
+					}
+					error += deltaerr;
+					if (error >= 0.5f)
+					{
+                        sy += ystep;
+                        error -= 1f;
+					}
+				}
+			}
+			return true;
+		}
+
+		public LevelPaths(ChibiDracula.Logic.Stage.Stage stage)
+		{
+			if (!(stage.Level.GetLayer("Collision") is ShapeLayer shapesLayer))
+			{
+				return;
+			}
+			int tilesx = stage.Level.TileCount.X;
+			int tilesy = stage.Level.TileCount.Y;
+			cellPaths = new CellPath[tilesx, tilesy];
+			for (int y = 0; y < tilesy; y++)
+			{
+				for (int x = 0; x < tilesx; x++)
+				{
+					Int2 mid = new Int2(x * stage.Level.TileSize.X, y * stage.Level.TileSize.Y);
+					mid += new Int2(stage.Level.TileSize.X / 2, stage.Level.TileSize.Y / 2);
+					foreach (Shape shape in shapesLayer.Shapes)
+					{
+						bool isViewable = shape.Name != null && shape.Name == "Viewable";
+						if (shape.IsInsideRect(mid))
+						{
+							cellPaths[x, y] = new CellPath(isViewable ? CellType.Viewable : CellType.Wall);
+							break;
+						}
+					}
+					if (cellPaths[x, y] == null)
+					{
+						cellPaths[x, y] = new CellPath(CellType.Walkable);
+					}
+				}
+			}
+			aStar = new SpatialAStar<CellPath, SearchParameters>(cellPaths);
+		}
+}

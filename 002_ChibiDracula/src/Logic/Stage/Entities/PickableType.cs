@@ -1,0 +1,9 @@
+namespace ChibiDracula.Logic.Stage.Entities
+{
+    public enum PickableType
+    {
+        Key,
+        Coin,
+        Power
+    }
+}

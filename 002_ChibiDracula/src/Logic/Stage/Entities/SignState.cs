@@ -1,0 +1,8 @@
+namespace ChibiDracula.Logic.Stage.Entities
+{
+    public enum SignState
+    {
+        Show,
+        Hide
+    }
+}

@@ -1,0 +1,16 @@
+namespace ChibiDracula.Logic.Stage
+{
+    public enum NPCState
+    {
+        Idle,
+        Patrolling,
+        PatrolWait,
+        Alert,
+        Chase,
+        ChaseTired,
+        ChaseWait,
+        Shooting,
+        BeingEaten,
+        Dead
+    }
+}

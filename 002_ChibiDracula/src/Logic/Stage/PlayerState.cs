@@ -1,0 +1,10 @@
+namespace ChibiDracula.Logic.Stage
+{
+    enum PlayerState
+    {
+        Standard,
+        Hidden,
+        Drinking,
+        Dead
+    }
+}

@@ -1,0 +1,12 @@
+namespace ChibiDracula.Logic.Stage
+{
+    enum PowerUp
+    {
+        None,
+
+        Stun,
+        Cloak,
+        Decoy,
+        Charm
+    }
+}

@@ -1,0 +1,12 @@
+namespace ChibiDracula.Logic.Stage
+{
+    enum StageState
+    {
+        Created,
+        Playing,
+        Ending,
+        Finished,
+        Paused,
+        ShowingMessage
+    }
+}

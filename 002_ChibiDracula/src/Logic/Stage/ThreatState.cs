@@ -1,0 +1,9 @@
+namespace ChibiDracula.Logic.Stage
+{
+    enum ThreatState
+    {
+        None,
+        Suspicious,
+        LineOfSight
+    }
+}
