@@ -7,7 +7,6 @@ using Quasar.GUI;
 using Microsoft.Xna.Framework;
 using ChibiDracula.Sections;
 using ChibiDracula.Template;
-using Quasar.Global.Timer;
 using Quasar.Render;
 using Quasar.Render.Passes;
 using Quasar.Global;

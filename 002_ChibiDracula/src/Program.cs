@@ -26,9 +26,7 @@ using Microsoft.Xna.Framework;
 using Quasar.GameUtils.XBLIG.Controllers;
 using Quasar.GUI;
 using Quasar.Controllers;
-using ChibiDracula.Storage;
 using ChibiDracula.Logic.Mode.Campaign;
-using ChibiDracula.Campaign;
 using Quasar.GameUtils.XBLIG.Game;
 using Quasar.GameUtils.Storage;
 

@@ -5,7 +5,7 @@ using ChibiDracula.Logic.Stage;
 using ChibiDracula.Logic.Stage.Behaviors;
 using ChibiDracula.Logic.Stage.Entities;
 using ChibiDracula.Logic.Stage.Entities.NPCs;
-using ChibiDracula.Meshes.ShadowMesh;
+using static ChibiDracula.Meshes.ShadowMesh;
 using Microsoft.Xna.Framework;
 using Quasar;
 using Quasar.Elements;

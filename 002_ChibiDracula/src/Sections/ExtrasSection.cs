@@ -17,7 +17,6 @@ using Quasar.GameUtils.Player;
 using Quasar.Language;
 
 
-using XGuide = Microsoft.Xna.Framework.GamerServices.Guide;
 using Quasar.GameUtils;
 
 namespace ChibiDracula.Sections

@@ -27,7 +27,7 @@ using Quasar.Render;
 using Quasar.Scenes;
 using Quasar.Textures;
 using Quasar.Timer;
-using Quasar.Global.Timer;
+using static Quasar.Global.Timer;
 
 namespace ChibiDracula.Sections
 {

@@ -1,7 +1,6 @@
 using System;
 using ChibiDracula.Logic.Mode.Campaign;
 using ChibiDracula.Scenes;
-using ChibiDracula.Controls;
 using ChibiDracula.Template;
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Logic.Mode;

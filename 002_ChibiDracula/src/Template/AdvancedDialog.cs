@@ -1,6 +1,5 @@
 #region Using Statements
 using System;
-using ChibiDracula.Controls;
 using Quasar.Global;
 using Quasar.GUI;
 using Microsoft.Xna.Framework;
@@ -10,7 +9,7 @@ using Quasar.GameUtils.MiGUI;
 using Quasar.GameUtils.MiGUI.Definition;
 using Quasar.GameUtils.MiGUI.Definition.Decorations;
 using Quasar.GameUtils.Game;
-using Quasar.Global.Timer;	
+using static Quasar.Global.Timer;	
 using Layout = Quasar.GUI.Layout;
 #endregion
 

@@ -1,6 +1,5 @@
 using ChibiDracula.Logic.Stage;
 using ChibiDracula.Logic.Stage.Entities;
-using ChibiDracula.Logic.Stage.Player;
 using Microsoft.Xna.Framework;
 using Quasar;
 using Quasar.Meshes;

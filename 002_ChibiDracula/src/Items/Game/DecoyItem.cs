@@ -5,6 +5,7 @@
  * activate sound plays at the item's location, and the sprite shakes and fades out over 1.2 s
  * before hiding. Both handlers reset eventTime, which is the reference for all time-since values.
  */
+using ChibiDracula.Logic.Stage;
 using ChibiDracula.Logic.Stage.Entities;
 using ChibiDracula.Scenes;
 using Quasar;

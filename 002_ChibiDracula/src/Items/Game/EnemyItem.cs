@@ -5,7 +5,6 @@ using Quasar.Scenes;
 using ChibiDracula.Logic.Stage.Entities.NPCs;
 using Quasar.Meshes;
 using Microsoft.Xna.Framework;
-using ChibiDracula.Logic.Stage.MissionObjectives;
 using ChibiDracula.Logic.Stage;
 using ChibiDracula.Scenes;
 using Quasar.Audios;

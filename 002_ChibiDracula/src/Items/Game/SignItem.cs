@@ -18,6 +18,7 @@ using Quasar.Animation;
 
 using ChibiDracula.Logic;
 using ChibiDracula.Scenes;
+using ChibiDracula.Logic.Stage;
 using ChibiDracula.Logic.Stage.Entities;
 using ChibiDracula.Behaviors;
 

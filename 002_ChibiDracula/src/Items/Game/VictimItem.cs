@@ -23,11 +23,9 @@ using ChibiDracula.Logic.Stage.Entities;
 using ChibiDracula.Logic.Stage.Entities.NPCs;
 using Quasar.Graphs;
 using Quasar.Input.Mouse;
-using ChibiDracula.Logic.GameState;
 using Quasar.Misc;
 using Quasar.Events;
 using Microsoft.Xna.Framework.Input;
-using Quasar.Audio;
 
 namespace ChibiDracula.Items.Game
 {

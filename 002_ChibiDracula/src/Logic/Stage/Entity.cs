@@ -8,14 +8,12 @@
  */
 using System;
 using Microsoft.Xna.Framework;
-using ChibiDracula.Logic.GameState;
 using Quasar.Input;
 using Microsoft.Xna.Framework.Input;
 using Quasar.Global;
 using ChibiDracula.Logic.Stage.Entities;
 using Quasar.Events;
 using Quasar.Xml;
-using ChibiDracula.Logic.Database;
 
 namespace ChibiDracula.Logic.Stage
 {

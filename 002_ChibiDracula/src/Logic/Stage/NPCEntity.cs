@@ -9,10 +9,7 @@ using Quasar.Global;
 using Quasar.Misc;
 using ChibiDracula.Logic.Stage.Behaviors;
 using Quasar.Graphs;
-using ChibiDracula.Logic.GameState;
-using ChibiDracula.Logic.Simulation;
 using Quasar.Xml;
-using ChibiDracula.Logic.Database;
 
 namespace ChibiDracula.Logic.Stage
 {

@@ -1,6 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
-using Quasar.Audio;
+using ChibiDracula.Logic.Stage.Entities;
 
 namespace ChibiDracula.Logic.Stage
 {

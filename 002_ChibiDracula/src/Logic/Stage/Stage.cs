@@ -8,8 +8,6 @@ using Quasar.Graphics.Primitive;
 using Quasar.Global;
 using Quasar.Xml.Tiled;
 using ChibiDracula.Logic.Path;
-using ChibiDracula.Logic.Interfaces;
-using ChibiDracula.Logic.Stage.Entities.Drawing;
 using System;
 using Quasar.GameUtils.Entities;
 using Quasar.GameUtils.Logic.Mode;

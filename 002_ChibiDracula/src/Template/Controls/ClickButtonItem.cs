@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using ChibiDracula.Template.GUI;
 using Quasar.Debug;
 using Quasar.Fonts;
 using Quasar.GUI.Controls;

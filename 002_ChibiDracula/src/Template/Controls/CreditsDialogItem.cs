@@ -16,7 +16,7 @@ using Quasar.Textures;
 using Quasar.Meshes;
 using Quasar.Meshes.Tilemap;
 using Quasar.Coroutine;
-using Quasar.Global.GameMath.Tween;
+using static Quasar.Global.GameMath.Tween;
 using Quasar.GameUtils.MiGUI.Definition;
 using Quasar.GameUtils.Items;
 

@@ -2,7 +2,7 @@ using System.Collections;
 using Microsoft.Xna.Framework;
 using Quasar.Coroutine;
 using Quasar.GameUtils.Items;
-using Quasar.Global.GameMath.Tween;
+using static Quasar.Global.GameMath.Tween;
 using Quasar.GUI;
 using Quasar.GUI.Controls;
 using Quasar.GUI.Elements;

@@ -1,4 +1,3 @@
-using ChibiDracula.Logic.Entities;
 using Microsoft.Xna.Framework;
 using Quasar.Global;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using ChibiDracula.Logic.Stage.Entities.NPCs;
 using Microsoft.Xna.Framework;
-using Quasar.Global.Timer;
 using Quasar.GUI.Controls;
 
 namespace ChibiDracula.Logic.Stage.Behaviors

@@ -10,7 +10,6 @@ using ChibiDracula.Logic.Stage;
 using Quasar.Global;
 using ChibiDracula.Logic.Stage.Entities;
 using Quasar.Xml;
-using ChibiDracula.Logic.Database;
 
 namespace ChibiDracula.Logic.Stage.Entities
 {

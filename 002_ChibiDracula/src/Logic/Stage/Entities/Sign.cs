@@ -5,7 +5,6 @@
 using Microsoft.Xna.Framework;
 using Quasar.Global;
 using ChibiDracula.Logic.Stage.Components;
-using ChibiDracula.Logic.Stage.Entities.Definition;
 
 namespace ChibiDracula.Logic.Stage.Entities
 {

@@ -1,5 +1,4 @@
 using System;
-using ChibiDracula.Logic.Stage.Map;
 using Microsoft.Xna.Framework;
 using Quasar.Global.Shortcuts;
 using Quasar.Graphics.Particles;

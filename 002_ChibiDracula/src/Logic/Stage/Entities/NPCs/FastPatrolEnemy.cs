@@ -11,11 +11,9 @@ using Microsoft.Xna.Framework;
 using Quasar.Events;
 using Quasar.Global;
 using Quasar.Timing;
-using ChibiDracula.Logic.Database;
 using Quasar.Graphs;
 using Quasar.Xml;
 using Quasar.Lingua;
-using ChibiDracula.Logic.GameState;
 
 namespace ChibiDracula.Logic.Stage.Entities.NPCs
 {

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 
-using ChibiDracula.Logic.Stage.Items;
 using ChibiDracula.Logic.Stage.Behaviors;
 using Quasar;
 using Quasar.Global;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ChibiDracula.Logic.Stage.Behaviors;
-using ChibiDracula.Logic.Stage.Map;
 using Microsoft.Xna.Framework;
 using Quasar.Global.Shortcuts;
 using Quasar.Graphics.Particles;

@@ -4,7 +4,6 @@ using ChibiDracula.Logic.Stage.Behaviors;
 using Microsoft.Xna.Framework;
 using Quasar.Global;
 using ChibiDracula.Logic.Stage.Components;
-using ChibiDracula.Template.Sections.Game;
 
 namespace ChibiDracula.Logic.Stage.Entities.NPCs
 {
