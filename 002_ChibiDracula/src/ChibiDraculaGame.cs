@@ -81,6 +81,8 @@ namespace ChibiDracula
 		{
 			switch (sectionId)
 			{
+				case 3:
+					return new LogoSection();
 				case StartSection:
 					return new MainMenuSection();
 				case GameSectionLoading:

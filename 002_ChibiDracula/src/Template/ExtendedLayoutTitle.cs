@@ -2,6 +2,7 @@ using Quasar.Global.Extensions;
 using Quasar.Global.Layout;
 using Quasar.Global;
 using Microsoft.Xna.Framework;
+using Quasar;
 using Quasar.Meshes.Text;
 using Microsoft.Xna.Framework.Graphics;
 using Quasar.Meshes;

@@ -18,11 +18,11 @@ namespace Quasar.Meshes.Generic
 }
 namespace Quasar.Meshes.Text
 {
-    public partial class TextBoxMesh : Quasar.Meshes.Mesh { }
+    public partial class TextBoxMesh : TextMesh { }
     public partial class TextMesh : Quasar.Meshes.Mesh { }
 }
 namespace Quasar.Textures { public partial class AtlasDefinition { } }
-namespace Quasar.Particles { public partial class ParticleSystem : Quasar.Meshes.Mesh { } }
+namespace Quasar.Particles { public partial class ParticleSystem : Quasar.RenderItem { } }
 namespace Quasar.Picking
 {
     public partial class PickBehavior : Quasar.Behavior { }
@@ -30,7 +30,7 @@ namespace Quasar.Picking
 }
 namespace Quasar.Audios { public partial class SimpleAudio { } }
 namespace Quasar.GameUtils.Audio { public partial class SoundManager { } }
-namespace Quasar.Graphics.Animation { public partial class SpriteAnimationItem : Quasar.RenderItem { } }
+namespace Quasar.Animation { public partial class SpriteAnimationItem : Quasar.RenderItem { } }
 namespace Quasar.Xml.Tiled
 {
     public partial class TiledLevel { }
@@ -58,3 +58,5 @@ namespace Quasar.GameUtils.Config
     public partial class ConfigFile { }
     public partial class GeneralConfigSection { }
 }
+// TEMPORARY (like ZZNamespaces.cs): SpriteAnimationItem lives in Quasar.Animation (ClockItem finds it there); CatItem and SignItem still have a using of this namespace.
+namespace Quasar.Graphics.Animation { public class ZZDummy { } }

@@ -6,15 +6,15 @@ using Microsoft.Xna.Framework;
 
 namespace Quasar
 {
-    public static partial class Engine { }
     public partial class RenderItem : Quasar.Global.Element { }
     public partial class Scene { }
     public partial class Behavior { }
+    public partial class Transform { }
 }
 namespace Quasar.Global
 {
+    public static partial class Engine { }
     public partial class Element { }
-    public partial class Transform { }
     public partial class Timer { }
     public static partial class GameMath
     {
@@ -33,7 +33,7 @@ namespace Quasar.Global.Vertex
 namespace Quasar.Elements { public partial class Camera : Quasar.Global.Element { } }
 namespace Quasar.Elements.Cameras { public partial class BasicCamera2D : Quasar.Elements.Camera { } }
 namespace Quasar.Scenes { public partial class Scene2D : Quasar.Scene { } }
-namespace Quasar.Render.Passes { public partial class RenderPass2D { } }
+namespace Quasar.Render { public partial class RenderPass2D { } }
 namespace Quasar.Coroutine { public partial class CoroutineDispatcher { } }
 namespace Quasar.Input
 {

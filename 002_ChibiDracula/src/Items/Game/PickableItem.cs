@@ -46,10 +46,10 @@ namespace ChibiDracula.Items.Game
             int index = 0;
             switch (ent.Type)
             {
-                case Logic.Stage.PickableType.Key:
+                case Logic.Stage.Entities.PickableType.Key:
                     index = 1;
                     break;
-                case Logic.Stage.PickableType.Power:
+                case Logic.Stage.Entities.PickableType.Power:
                     switch (ent.PowerUp)
                     {
                         case ChibiDracula.Logic.Stage.PowerUp.Charm:
@@ -69,7 +69,7 @@ namespace ChibiDracula.Items.Game
                     }
                     
                     break;
-                case Logic.Stage.PickableType.Coin:
+                case Logic.Stage.Entities.PickableType.Coin:
                 default:
                     index = 0;
                     break;
@@ -123,13 +123,13 @@ namespace ChibiDracula.Items.Game
             {
                 switch (pickable.Type)
                 {
-                    case Logic.Stage.PickableType.Coin:
+                    case Logic.Stage.Entities.PickableType.Coin:
                         PlaySound("Item/Coin");
                         break;
-                    case Logic.Stage.PickableType.Key:
+                    case Logic.Stage.Entities.PickableType.Key:
                         PlaySound("Item/Key");
                         break;
-                    case Logic.Stage.PickableType.Power:
+                    case Logic.Stage.Entities.PickableType.Power:
                         PlaySound("Item/PowerPickup");
                         break;
                     default:

@@ -203,7 +203,7 @@ namespace ChibiDracula.Items.Game
         private void updateAnimation()
         {
             // Outside the Normal state, the animation set by player_OnStateChange is kept.
-            if (player.State != Logic.Stage.PlayerState.Normal)
+            if (player.State != Logic.Stage.PlayerState.Standard)
             {
                 return;
             }

@@ -54,7 +54,7 @@ namespace ChibiDracula.Items.Game
 
         void OnStateChange(Entity obj)
         {
-            if (sign.State == LevelItemState.Resting)
+            if (sign.State == SignState.Hide)
             {
                 wobble.Start();
             }

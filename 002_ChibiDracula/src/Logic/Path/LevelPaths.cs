@@ -195,7 +195,7 @@ internal class LevelPaths
 						bool isViewable = shape.Name != null && shape.Name == "Viewable";
 						if (shape.IsInsideRect(mid))
 						{
-							cellPaths[x, y] = new CellPath(isViewable ? CellType.Viewable : CellType.Wall);
+							cellPaths[x, y] = new CellPath(isViewable ? CellType.Viewable : CellType.Blocked);
 							break;
 						}
 					}

@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using Quasar;
 using Quasar.Debug;
 using Quasar.Fonts;
 using Quasar.GUI.Controls;

@@ -26,7 +26,7 @@ namespace ChibiDracula.Template.Controls
     {
         public CreditsDialogItem(CreditsDialog dialog) : base(dialog)
         {
-            Layout layout = Quasar.GameUtils.MiGUI.Definition.Layout.Load(@"GuiLayouts/Credits", Engine.GUISize);
+            var layout = Quasar.GameUtils.MiGUI.Definition.Layout.Load(@"GuiLayouts/Credits", Engine.GUISize);
             LayoutItem layoutItem = new LayoutItem(layout);
             insertChild(0, layoutItem);
         }

@@ -29,7 +29,7 @@ namespace ChibiDracula.Template.Controls
         }
 
         #region Constructors
-        public PauseDialog(Layout layout)
+        public PauseDialog(Quasar.GUI.Layout layout)
             : base(layout)
         {
             var myLayout = Quasar.GameUtils.MiGUI.Definition.Layout.Load("GuiLayouts/Pause", Engine.GUISize);

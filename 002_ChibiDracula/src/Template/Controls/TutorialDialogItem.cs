@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Quasar.GUI.Elements;
 using Quasar.GUI.Controls;
 using Microsoft.Xna.Framework;
+using Quasar;
 using Quasar.GUI;
 using System.Collections;
 using Quasar.Global.Extensions;

@@ -79,7 +79,7 @@ namespace ChibiDracula.Items.Game.HUD
 
                     if (inter is TrapDoor)
                     {
-                        if ((inter as TrapDoor).State == TrapDoorState.Hidden)
+                        if ((inter as TrapDoor).State == HideoutState.Empty)
                             this.icon.SetTile(this.atlas, "IconHide");
                         else
                             this.icon.SetTile(this.atlas, "IconUnhide");
@@ -108,7 +108,7 @@ namespace ChibiDracula.Items.Game.HUD
                     }
                     else if (inter is Hideout)
                     {
-                        if ((inter as Hideout).State == HideoutState.Free)
+                        if ((inter as Hideout).State == HideoutState.Empty)
                             this.icon.SetTile(this.atlas, "IconHide");
                         else
                             this.icon.SetTile(this.atlas, "IconUnhide");

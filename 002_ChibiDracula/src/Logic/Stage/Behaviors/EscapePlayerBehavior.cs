@@ -89,7 +89,7 @@ internal class EscapePlayerBehavior : NPCBehavior
 			if (enabled)
 			{
 				bool playerNear = IsPlayerNear() && Stage.Player.CharmTimeLeft <= 0;
-				Stage.Threat = (playerNear ? ThreatState.Chased : ThreatState.Hunted);
+				Stage.Threat = (playerNear ? ThreatState.LineOfSight : ThreatState.Suspicious);
 				switch (Character.State)
 				{
 				case NPCState.Alert:

@@ -37,7 +37,7 @@ namespace ChibiDracula.Logic.Stage.Behaviors {
 				case NPCState.Alert:
 					if(near) {
 						Character.Orientation = GameMath.VectorAngle(Stage.Player.Position - Character.Position);
-						Stage.Threat = near ? ThreatState.Chase : ThreatState.Idle;
+						Stage.Threat = near ? ThreatState.LineOfSight : ThreatState.None;
 					}
 					if(Stage.Timer.TimeSince(startTime) > 1200) {
 						if(near) {

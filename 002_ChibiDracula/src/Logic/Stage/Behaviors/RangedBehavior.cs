@@ -44,7 +44,7 @@ namespace ChibiDracula.Logic.Stage.Behaviors {
 		}
 		public override void PerformAction() {
 			bool near = IsPlayerTooClose() || IsPlayerNear(Stage.Level.TileSize.X * Character.VisualRadius);
-			Stage.Threat = near ? ThreatState.Chase : ThreatState.Idle;
+			Stage.Threat = near ? ThreatState.LineOfSight : ThreatState.None;
 			switch(Character.State) {
 				case NPCState.Alert:
 					if(near) {

@@ -1,0 +1,11 @@
+/*
+ * The loading screen's render item: shown while the stage loads.
+ */
+using Quasar;
+
+namespace ChibiDracula.Items
+{
+    class LoadingItem : RenderItem
+    {
+    }
+}

@@ -1,0 +1,77 @@
+// Stand-in for the maker's engine (Quasar.*): volumes, sound effects and sound managers (they play nothing; they keep volumes and state).
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Quasar.Audios;
+using Quasar.Global;
+
+namespace Quasar
+{
+    /// <summary>The global volumes, 0..1.</summary>
+    public static class Audio
+    {
+        public static float SoundVolume = 1f, MusicVolume = 1f;
+    }
+}
+namespace Quasar.Audios
+{
+    public static class SoundEffectManager
+    {
+        /// <summary>Blank SoundEffect placeholders, made without an audio device.</summary>
+        public static Placeholders<SoundEffect> SoundEffects { get; } = new Placeholders<SoundEffect>(n =>
+        {
+            var s = (SoundEffect)RuntimeHelpers.GetUninitializedObject(typeof(SoundEffect));
+            GC.SuppressFinalize(s);
+            return s;
+        });
+    }
+
+    public partial class SimpleAudio : IDisposable
+    {
+        public bool Loop { get; set; }
+        public float Volume { get; set; } = 1f;
+        /// <summary>A looping sound plays until stopped; a single one has no length here, so it is over at once.</summary>
+        public bool Playing { get; private set; }
+        public SimpleAudio(SoundEffect effect) { }
+        public void Start(float volume) { Volume = volume; Start(); }
+        public void Start() { Playing = Loop; }
+        public void Stop() { Playing = false; }
+        public void Dispose() { Playing = false; }
+    }
+
+    public class PooledAudio
+    {
+        readonly SimpleAudio audio;
+        public PooledAudio(SoundEffect effect, int count) { audio = new SimpleAudio(effect); }
+        public void Start() { audio.Start(); }
+        public void Start(float volume) { audio.Start(volume); }
+    }
+}
+namespace Quasar.GameUtils.Audio
+{
+    public partial class SoundManager : IDisposable
+    {
+        readonly Dictionary<string, PooledAudio> sounds = new Dictionary<string, PooledAudio>();
+        public float OuterRadius { get; set; } = 512;
+        public float InnerRadius { get; set; } = 128;
+        public Transform Listener { get; set; } = new Transform();
+
+        public void AddSoundsFromDefinition(string name) { }
+        public void AddSound(string id) { AddPooledSound(id, 1); }
+        public void AddPooledSound(string id, int count) { sounds[id] = new PooledAudio(SoundEffectManager.SoundEffects[id], count); }
+        PooledAudio Get(string id) => sounds.TryGetValue(id, out var a) ? a : sounds[id] = new PooledAudio(SoundEffectManager.SoundEffects[id], 1);
+        public void Play(string id) { Get(id).Start(); }
+        public void Play(string id, Vector3 position) { Get(id).Start(Attenuation(position)); }
+
+        /// <summary>Sets the audio's volume by its distance to the listener: full inside InnerRadius, none past OuterRadius.</summary>
+        public void ApplyLocation(SimpleAudio audio, Vector3 position) { audio.Volume = Attenuation(position); }
+        float Attenuation(Vector3 position)
+        {
+            float d = Vector3.Distance(position, Listener.WorldTranslation);
+            return MathHelper.Clamp(1f - (d - InnerRadius) / Math.Max(1f, OuterRadius - InnerRadius), 0f, 1f);
+        }
+        public void Dispose() { sounds.Clear(); }
+    }
+}

@@ -1,0 +1,118 @@
+// Stand-in for the maker's engine (Quasar.*): input. The pad of PlayerIndex.One is set by the loop from the commands; menu reads consume a press for the frame.
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+
+namespace Quasar.Input
+{
+    public partial class Gamepad
+    {
+        public enum DeadZoneTypes { None, Axial, Circular }
+        public class DeadZoneSetting
+        {
+            public DeadZoneTypes Type; public float Size, Other;
+            public DeadZoneSetting(DeadZoneTypes type, float size, float other) { Type = type; Size = size; Other = other; }
+        }
+
+        public static bool VibrationEnabled = true;
+        static readonly Gamepad[] pads = { new Gamepad(PlayerIndex.One), new Gamepad(PlayerIndex.Two), new Gamepad(PlayerIndex.Three), new Gamepad(PlayerIndex.Four) };
+        public static Gamepad Instance(PlayerIndex index) => pads[(int)index];
+
+        public PlayerIndex Index { get; }
+        public bool Connected => Index == PlayerIndex.One;
+        internal Buttons Down, WasDown;
+        internal Vector2 Stick;
+        Gamepad(PlayerIndex index) { Index = index; }
+
+        public void vibrateFor(float left, float right, int ms) { }
+
+        internal static Gamepad Pad => pads[0];
+        /// <summary>The stand-in pad's state for the next frame (set by the loop).</summary>
+        internal static void SetState(Buttons down, Vector2 stick) { Pad.WasDown = Pad.Down; Pad.Down = down; Pad.Stick = stick; }
+        internal bool IsDown(Buttons b) => (Down & b) != 0;
+        internal bool Pressed(Buttons b) => (Down & b) != 0 && (WasDown & b) == 0;
+        internal bool Released(Buttons b) => (Down & b) == 0 && (WasDown & b) != 0;
+    }
+
+    public partial class InputManager
+    {
+        public enum MenuInputCodes { Ok, Cancel, Secondary, MenuOk = Ok, Accept = Ok, MenuBack = Cancel, MenuSecondary = Secondary }
+
+        public static InputManager Instance { get; } = new InputManager();
+        public static List<PlayerIndex> PlayerIndices { get; } = new List<PlayerIndex>();
+        static readonly Buttons[] dirs = { Buttons.DPadUp, Buttons.DPadDown, Buttons.DPadLeft, Buttons.DPadRight };
+        static readonly int[] held = new int[4];
+        static Buttons consumed, repeating;
+
+        public static void ClearIndices() => PlayerIndices.Clear();
+        public static void SetIndex(PlayerIndex index) { if (!PlayerIndices.Contains(index)) PlayerIndices.Add(index); }
+        public static void SetForcedPlayerIndex(PlayerIndex index) { }
+        public static void ClearForcedPlayerIndex() { }
+
+        public DefaultXboxGamepadGroup CreateXboxGamepadGroup(PlayerIndex index) => new DefaultXboxGamepadGroup(Gamepad.Instance(index));
+        public void AddInputGroup(DefaultXboxGamepadGroup group) { }
+
+        /// <summary>A new frame: no press consumed yet; directions held (d-pad or stick) repeat after half a second, ten times a second.</summary>
+        internal static void NewFrame()
+        {
+            consumed = repeating = 0;
+            var s = Gamepad.Pad.Stick;
+            bool[] on = { s.Y > 0.5f, s.Y < -0.5f, s.X < -0.5f, s.X > 0.5f };
+            for (int i = 0; i < 4; i++)
+            {
+                held[i] = on[i] || Gamepad.Pad.IsDown(dirs[i]) ? held[i] + 1 : 0;
+                if (held[i] == 1 || held[i] >= 30 && (held[i] - 30) % 6 == 0) repeating |= dirs[i];
+            }
+        }
+
+        /// <summary>A menu read: true on the frame a button is pressed, for its first reader only.</summary>
+        static bool Read(Buttons buttons, out PlayerIndex index, bool repeat = false)
+        {
+            index = PlayerIndex.One;
+            var hit = (repeat ? repeating : Gamepad.Pad.Down & ~Gamepad.Pad.WasDown) & buttons & ~consumed;
+            if (hit == 0) return false;
+            consumed |= hit;
+            return true;
+        }
+
+        public static bool MenuInteract() => Read(Buttons.A, out _);
+        public static bool MenuInteract(out PlayerIndex index) => Read(Buttons.A, out index);
+        public static bool MenuInteract(ref PlayerIndex index, bool unused = false) => Read(Buttons.A, out index);
+        public static bool MenuCancel() => Read(Buttons.B | Buttons.Back, out _);
+        public static bool MenuCancel(out PlayerIndex index) => Read(Buttons.B | Buttons.Back, out index);
+        public static bool MenuSecondary() => Read(Buttons.X, out _);
+        public static bool MenuSecondary(out PlayerIndex index) => Read(Buttons.X, out index);
+        public static bool MenuTerciary(ref PlayerIndex index) => Read(Buttons.Y, out index);
+        public static bool MenuPrevPage(ref PlayerIndex index) => Read(Buttons.LeftShoulder, out index);
+        public static bool MenuNextPage(ref PlayerIndex index) => Read(Buttons.RightShoulder, out index);
+        public static bool MenuStart(PlayerIndex index) => index == PlayerIndex.One && Read(Buttons.Start, out _);
+        public static bool MenuStart(out PlayerIndex index) => Read(Buttons.Start, out index);
+        public static bool MenuUpRepeat() => Read(Buttons.DPadUp, out _, true);
+        public static bool MenuUpRepeat(out PlayerIndex index) => Read(Buttons.DPadUp, out index, true);
+        public static bool MenuDownRepeat() => Read(Buttons.DPadDown, out _, true);
+        public static bool MenuDownRepeat(out PlayerIndex index) => Read(Buttons.DPadDown, out index, true);
+        public static bool MenuLeftRepeat() => Read(Buttons.DPadLeft, out _, true);
+        public static bool MenuLeftRepeat(out PlayerIndex index) => Read(Buttons.DPadLeft, out index, true);
+        public static bool MenuRightRepeat() => Read(Buttons.DPadRight, out _, true);
+        public static bool MenuRightRepeat(out PlayerIndex index) => Read(Buttons.DPadRight, out index, true);
+    }
+
+    /// <summary>The player's own reading of a pad (not consumed by menu reads).</summary>
+    public partial class DefaultXboxGamepadGroup
+    {
+        readonly Gamepad pad;
+        float deadZone;
+        public DefaultXboxGamepadGroup(Gamepad pad) { this.pad = pad; }
+        public void SetDeadZone(Gamepad.DeadZoneSetting setting) => deadZone = setting.Size;
+
+        /// <summary>The left stick (Y up), else the d-pad.</summary>
+        public Vector2 Movement()
+        {
+            if (pad.Stick.Length() > deadZone) return pad.Stick;
+            return new Vector2((pad.IsDown(Buttons.DPadRight) ? 1 : 0) - (pad.IsDown(Buttons.DPadLeft) ? 1 : 0),
+                               (pad.IsDown(Buttons.DPadUp) ? 1 : 0) - (pad.IsDown(Buttons.DPadDown) ? 1 : 0));
+        }
+        public bool ButtonAReleased() => pad.Released(Buttons.A);
+        public bool ButtonXReleased() => pad.Released(Buttons.X);
+    }
+}
