@@ -14,7 +14,8 @@ namespace Quasar.Meshes
         AtlasDefinition atlas;
         string tile;
         public Vector2 Size { get; set; }
-        public Layout2D Layout { get; set; }
+        /// <summary>The mesh's rectangle: its offset (centre) and size.</summary>
+        public Layout2D Layout { get => new Layout2D(Offset, Size); set { Offset = value.position; Size = value.size; } }
 
         public Sized2DRectangleMesh(Vector2 size, Texture2D texture) { materials.Add(new Material()); Size = size; Texture = texture; }
         public Sized2DRectangleMesh(Layout2D layout, Texture2D texture) : this(layout.size, texture) { Offset = layout.position; }

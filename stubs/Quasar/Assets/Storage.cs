@@ -65,7 +65,7 @@ namespace Quasar.GameUtils.Storage
     public class XNAStorageManager : StorageManager
     {
         readonly FolderStorage folder;
-        XNAStorageManager(string name) { folder = new FolderStorage(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), name)); }
+        XNAStorageManager(string name) { folder = new FolderStorage(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), name)); }
         internal override IStorageFile Folder => folder;
         /// <summary>Files live in the folder name under the local application data folder.</summary>
         public static void Init(string name) { Instance = new XNAStorageManager(name); }

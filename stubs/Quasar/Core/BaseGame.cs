@@ -69,10 +69,11 @@ namespace Quasar.GameUtils.Game
             LoadSection(GetSection(firstSection), true);
         }
 
-        /// <summary>One frame: the clock, a pending section switch (the old one disposed; an unknown id is reported and ignored), the game's loop, then the section's enabled scenes updated and rendered.</summary>
+        /// <summary>One frame: the clock, the storage's posted actions, a pending section switch (the old one disposed; an unknown id is reported and ignored), the game's loop, then the section's enabled scenes updated and rendered.</summary>
         internal void Frame()
         {
             Global.Timer.DefaultTimer.Clock();
+            Storage.StorageManager.Instance?.Update();
             if (next != null || nextId != null)
             {
                 var section = next ?? GetSection(nextId.Value);

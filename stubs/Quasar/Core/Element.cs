@@ -40,10 +40,6 @@ namespace Quasar.Global
         }
     }
 
-}
-
-namespace Quasar
-{
     public partial class Transform
     {
         public Vector3 Translation;

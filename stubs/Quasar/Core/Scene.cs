@@ -34,7 +34,7 @@ namespace Quasar
         }
         public virtual void Dispose() { foreach (var i in Items.ToArray()) i.Dispose(); Items.Clear(); }
 
-        /// <summary>The text view: each visible render item (indented by depth) as "Class (x, y)", and under it its meshes' lines.</summary>
+        /// <summary>The text view: each visible render item (indented by depth) as "Class (x, y)", and under it its meshes' lines (a transparent mesh draws nothing; a translucent one gives its alpha).</summary>
         public virtual void Describe(List<string> lines) { foreach (var i in Items) Describe(i, 0, lines); }
         static void Describe(Element e, int depth, List<string> lines)
         {
@@ -44,7 +44,8 @@ namespace Quasar
             {
                 var p = e.Transform.Translation;
                 lines.Add(pad + FormattableString.Invariant($"{e.GetType().Name} ({p.X:0.##}, {p.Y:0.##})"));
-                foreach (var m in r.Meshes) if (m.Describe() is string d) lines.Add(pad + "  " + d);
+                foreach (var m in r.Meshes)
+                    if (FormattableString.Invariant($"{m.Alpha:0.##}") is var a && a != "0" && m.Describe() is string d) lines.Add(pad + "  " + d + (a != "1" ? " alpha " + a : ""));
                 depth++;
             }
             foreach (var c in e.Children) Describe(c, depth, lines);

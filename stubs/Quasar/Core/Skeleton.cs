@@ -9,10 +9,10 @@ namespace Quasar
     public partial class RenderItem : Quasar.Global.Element { }
     public partial class Scene { }
     public partial class Behavior { }
-    public partial class Transform { }
 }
 namespace Quasar.Global
 {
+    public partial class Transform { }
     public static partial class Engine { }
     public partial class Element { }
     public partial class Timer { }

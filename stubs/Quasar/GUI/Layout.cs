@@ -57,12 +57,12 @@ namespace Quasar.GUI
 
         public void ShowDialog(string title, string text, DialogOptions options, DialogHandler handler) => ShowModal(new Dialog(title, text, options, handler, this));
 
-        /// <summary>Updates the top modal control only, else each control in order; an unclaimed B raises OnCancel.</summary>
+        /// <summary>Updates the top modal control only, else each control in order; an unclaimed B raises OnCancel (and stays unread while nothing listens).</summary>
         public void Update()
         {
             if (Modals.Count > 0) { Modals[^1].Update(); return; }
             foreach (var c in Controls.ToArray()) if (c.Enabled) c.Update();
-            if (Modals.Count == 0 && InputManager.MenuCancel(out var p)) Cancel(p);
+            if (Modals.Count == 0 && OnCancel != null && InputManager.MenuCancel(out var p)) Cancel(p);
         }
 
         internal void Cancel(PlayerIndex p) => OnCancel?.Invoke(this, p);
