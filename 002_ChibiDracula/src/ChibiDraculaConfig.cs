@@ -11,7 +11,6 @@ using Quasar.ContentPipeline;
 using Quasar.GUI;
 using ChibiDracula.Sections;
 using Quasar.GameUtils.Sections;
-using Quasar.GameUtils.Input.Devices;
 using Quasar.GameUtils.Config;
 using ChibiDracula.Template;
 #endregion

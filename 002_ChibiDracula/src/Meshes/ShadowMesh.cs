@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Content;
 
 using Quasar;
 using Quasar.Global;
-using Quasar.Effects;
 using Quasar.Global.Vertex;
 using Quasar.Meshes.Generic;
 using Quasar.Shaders;

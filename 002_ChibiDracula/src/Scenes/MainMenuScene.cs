@@ -1,7 +1,6 @@
 using Quasar.Scenes;
 using Quasar.Meshes;
 using Quasar.Textures;
-using Quasar.Graphics;
 using Microsoft.Xna.Framework;
 using Quasar;
 using Quasar.Behaviors;

@@ -1,7 +1,6 @@
 using System;
 
 using Quasar.GameUtils.Sections;
-using Quasar.Rendering;
 
 using ChibiDracula.Scenes;
 using Microsoft.Xna.Framework;

@@ -1,9 +1,6 @@
 using ChibiDracula.Scenes;
 using Quasar.Input;
-using Quasar.Objects;
 using Quasar.Global;
-using Quasar.Items;
-using Quasar.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;
 using Quasar.GUI;

@@ -6,7 +6,6 @@ using Quasar.Scenes;
 using ChibiDracula.Items;
 using ChibiDracula.Template.Controls;
 using Quasar.GameUtils.Game;
-using Quasar.Graphics;
 using Quasar;
 #endregion
 

@@ -6,27 +6,21 @@ using Microsoft.Xna.Framework;
 using Quasar;
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Logic.Mode;
-using Quasar.GameUtils.Logic.Processes;
 using Quasar.GameUtils.Sections;
 using Quasar.GameUtils.Storage;
 using Quasar.GameUtils.Template;
 using Quasar.GameUtils.Template.Controls;
-using Quasar.GFX.Graphics;
 using Quasar.GUI;
 using Quasar.GUI.Controls;
-using Quasar.GUI.Transitions;
 using Quasar.Global;
-using Quasar.Global.GameTime;
 using Quasar.Input;
 using Quasar.Language;
-using Quasar.Logic.Particles;
 using Quasar.Meshes;
 using Quasar.Meshes.Text;
 using Quasar.Particles;
 using Quasar.Render;
 using Quasar.Scenes;
 using Quasar.Textures;
-using Quasar.Timer;
 using static Quasar.Global.Timer;
 
 namespace ChibiDracula.Sections

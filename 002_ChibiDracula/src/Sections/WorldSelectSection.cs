@@ -7,7 +7,6 @@ using Quasar.GameUtils.Logic.Mode;
 using Quasar.GameUtils.Sections;
 using Quasar.GUI;
 using Quasar.GUI.Controls;
-using Quasar.GUI.Transitions;
 using Quasar.Global;
 using Quasar.Input;
 using Quasar.Language;

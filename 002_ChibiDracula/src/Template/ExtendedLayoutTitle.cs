@@ -1,5 +1,3 @@
-using Quasar.Global.Extensions;
-using Quasar.Global.Layout;
 using Quasar.Global;
 using Microsoft.Xna.Framework;
 using Quasar;

@@ -3,7 +3,6 @@ using Quasar.Global;
 using Quasar.GUI;
 using Quasar.GUI.Controls;
 using Quasar.Textures;
-using Quasar.Graphics;
 using Quasar.Shaders;
 using Quasar.Input;
 using Quasar.Meshes;

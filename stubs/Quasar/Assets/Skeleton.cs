@@ -58,5 +58,3 @@ namespace Quasar.GameUtils.Config
     public partial class ConfigFile { }
     public partial class GeneralConfigSection { }
 }
-// TEMPORARY (like ZZNamespaces.cs): SpriteAnimationItem lives in Quasar.Animation (ClockItem finds it there); CatItem and SignItem still have a using of this namespace.
-namespace Quasar.Graphics.Animation { public class ZZDummy { } }

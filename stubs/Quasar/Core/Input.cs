@@ -43,6 +43,8 @@ namespace Quasar.Input
         static readonly Buttons[] dirs = { Buttons.DPadUp, Buttons.DPadDown, Buttons.DPadLeft, Buttons.DPadRight };
         static readonly int[] held = new int[4];
         static Buttons consumed, repeating;
+        /// <summary>Buttons whose press a menu read took: their release is no game action (kept until the release frame is over).</summary>
+        internal static Buttons Claimed;
 
         public static void ClearIndices() => PlayerIndices.Clear();
         public static void SetIndex(PlayerIndex index) { if (!PlayerIndices.Contains(index)) PlayerIndices.Add(index); }
@@ -56,6 +58,7 @@ namespace Quasar.Input
         internal static void NewFrame()
         {
             consumed = repeating = 0;
+            Claimed &= Gamepad.Pad.Down | Gamepad.Pad.WasDown;
             var s = Gamepad.Pad.Stick;
             bool[] on = { s.Y > 0.5f, s.Y < -0.5f, s.X < -0.5f, s.X > 0.5f };
             for (int i = 0; i < 4; i++)
@@ -72,6 +75,7 @@ namespace Quasar.Input
             var hit = (repeat ? repeating : Gamepad.Pad.Down & ~Gamepad.Pad.WasDown) & buttons & ~consumed;
             if (hit == 0) return false;
             consumed |= hit;
+            Claimed |= hit;
             return true;
         }
 
@@ -97,7 +101,7 @@ namespace Quasar.Input
         public static bool MenuRightRepeat(out PlayerIndex index) => Read(Buttons.DPadRight, out index, true);
     }
 
-    /// <summary>The player's own reading of a pad (not consumed by menu reads).</summary>
+    /// <summary>The player's own reading of a pad (not consumed by menu reads; the release of a press a menu took is not seen).</summary>
     public partial class DefaultXboxGamepadGroup
     {
         readonly Gamepad pad;
@@ -112,7 +116,7 @@ namespace Quasar.Input
             return new Vector2((pad.IsDown(Buttons.DPadRight) ? 1 : 0) - (pad.IsDown(Buttons.DPadLeft) ? 1 : 0),
                                (pad.IsDown(Buttons.DPadUp) ? 1 : 0) - (pad.IsDown(Buttons.DPadDown) ? 1 : 0));
         }
-        public bool ButtonAReleased() => pad.Released(Buttons.A);
-        public bool ButtonXReleased() => pad.Released(Buttons.X);
+        public bool ButtonAReleased() => pad.Released(Buttons.A) && (InputManager.Claimed & Buttons.A) == 0;
+        public bool ButtonXReleased() => pad.Released(Buttons.X) && (InputManager.Claimed & Buttons.X) == 0;
     }
 }

@@ -6,7 +6,6 @@
  * non-NPC characters, npc stays null, which skips all particle logic.
  */
 using Quasar;
-using Quasar.Items;
 using ChibiDracula.Logic.Stage;
 using Microsoft.Xna.Framework;
 using Quasar.Global;
@@ -14,16 +13,11 @@ using Quasar.Meshes;
 using Quasar.Textures;
 using ChibiDracula.Logic;
 using ChibiDracula.Scenes;
-using Quasar.Materials;
 using Quasar.Shaders;
 using Quasar.Meshes.SkinnedBodies;
 using Quasar.Particles;
 using ChibiDracula.Logic.Stage.Entities;
 using ChibiDracula.Logic.Stage.Entities.NPCs;
-using Quasar.Graphs;
-using Quasar.Input.Mouse;
-using Quasar.Misc;
-using Quasar.Events;
 using Microsoft.Xna.Framework.Input;
 using Quasar.Xml;
 

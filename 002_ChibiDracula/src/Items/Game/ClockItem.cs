@@ -5,7 +5,6 @@ using Quasar.Meshes;
 using Quasar.Textures;
 using Microsoft.Xna.Framework;
 using Quasar.Global;
-using Quasar.Graphics;
 using Quasar.Scenes;
 using Quasar.Shaders;
 using Microsoft.Xna.Framework.Graphics;

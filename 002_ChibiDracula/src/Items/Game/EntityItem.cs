@@ -4,7 +4,6 @@
  * position.
  */
 using Quasar;
-using Quasar.Items;
 using ChibiDracula.Logic.Stage;
 using Microsoft.Xna.Framework;
 using Quasar.Global;
@@ -12,13 +11,11 @@ using Quasar.Meshes;
 using Quasar.Textures;
 using ChibiDracula.Logic;
 using ChibiDracula.Scenes;
-using Quasar.Materials;
 using Quasar.Shaders;
 using Quasar.Meshes.SkinnedBodies;
 using Quasar.Particles;
 using ChibiDracula.Logic.Stage.Entities;
 using ChibiDracula.Logic.Stage.Entities.NPCs;
-using Quasar.Graphs;
 
 namespace ChibiDracula.Items.Game
 {

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Quasar.Meshes;
 using Quasar.Textures;
 using Quasar.Shaders;
-using Quasar.Items;
 using Quasar.Scenes;
 using ChibiDracula.Scenes;
 using ChibiDracula.Logic.Stage.Entities;

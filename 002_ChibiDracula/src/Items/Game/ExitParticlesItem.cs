@@ -1,7 +1,6 @@
 using System;
 
 using Quasar.Particles;
-using Quasar.Items;
 using Quasar.Scenes;
 using ChibiDracula.Scenes;
 using Microsoft.Xna.Framework;

@@ -11,7 +11,6 @@ using Quasar;
 using Quasar.Xml;
 using Quasar.Global;
 using Microsoft.Xna.Framework.Graphics;
-using Quasar.Graphics2D;
 using Logic = ChibiDracula.Logic;
 using ChibiDracula.Scenes;
 using Microsoft.Xna.Framework;

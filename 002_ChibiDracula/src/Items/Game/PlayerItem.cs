@@ -12,7 +12,6 @@ using ChibiDracula.Scenes;
 
 using Quasar;
 using Quasar.Global;
-using Quasar.Graphics2D;
 using Quasar.Meshes;
 using Quasar.Textures;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Quasar.Graphics;
 
 using Quasar;
 using Quasar.Elements;
@@ -11,9 +10,6 @@ using Quasar.Textures;
 using Quasar.Shaders;
 using Quasar.Global;
 using Quasar.Input;
-using Quasar.Mathematics;
-using Quasar.Configuration;
-using Quasar.Graphics.Animation;
 using Quasar.Animation;
 
 using ChibiDracula.Logic;

@@ -1,7 +1,6 @@
 using System;
 using ChibiDracula.Logic.Stage;
 using Quasar;
-using Quasar.Graphics;
 using Quasar.Meshes;
 using Quasar.Textures;
 using Microsoft.Xna.Framework;

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Quasar.Meshes;
 using Quasar.Textures;
 using Quasar;
-using Quasar.GameUtils.Scenes;
 using Quasar.Particles;
 using ChibiDracula.Scenes;
 using ChibiDracula.Logic.Stage.Entities;

@@ -4,7 +4,6 @@
  */
 using System;
 using Microsoft.Xna.Framework;
-using Quasar.Misc;
 
 namespace ChibiDracula.Logic.Stage
 {

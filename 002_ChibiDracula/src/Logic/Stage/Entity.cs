@@ -12,7 +12,6 @@ using Quasar.Input;
 using Microsoft.Xna.Framework.Input;
 using Quasar.Global;
 using ChibiDracula.Logic.Stage.Entities;
-using Quasar.Events;
 using Quasar.Xml;
 
 namespace ChibiDracula.Logic.Stage

@@ -6,9 +6,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using Quasar.Global;
-using Quasar.Misc;
 using ChibiDracula.Logic.Stage.Behaviors;
-using Quasar.Graphs;
 using Quasar.Xml;
 
 namespace ChibiDracula.Logic.Stage

@@ -4,12 +4,10 @@ using ChibiDracula.Logic.Stage.Entities.NPCs;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Factories;
 using Microsoft.Xna.Framework;
-using Quasar.Graphics.Primitive;
 using Quasar.Global;
 using Quasar.Xml.Tiled;
 using ChibiDracula.Logic.Path;
 using System;
-using Quasar.GameUtils.Entities;
 using Quasar.GameUtils.Logic.Mode;
 
 namespace ChibiDracula.Logic.Stage

@@ -1,15 +1,12 @@
 using Microsoft.Xna.Framework;
 using Quasar;
-using Quasar.Debug;
 using Quasar.Fonts;
 using Quasar.GUI.Controls;
 using Quasar.Global;
-using Quasar.Graphics;
 using Quasar.Meshes;
 using Quasar.Textures;
 using Quasar.Meshes.Text;
 using Quasar.GameUtils.Template;
-using Quasar.Meshes.Tilemap;
 
 namespace ChibiDracula.Template.Controls
 {

@@ -3,18 +3,14 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
 
-using Quasar.Debug;
 using Quasar.Fonts;
 using Quasar.GUI.Controls;
 using Quasar.Global;
-using Quasar.Graphics;
 using Quasar.GUI.Elements;
 using Quasar.GUI;
-using Quasar.GUI.Elements.Groups;
 using Quasar.Meshes.Text;
 using Quasar.Textures;
 using Quasar.Meshes;
-using Quasar.Meshes.Tilemap;
 using Quasar.Coroutine;
 using static Quasar.Global.GameMath.Tween;
 using Quasar.GameUtils.MiGUI.Definition;

@@ -5,11 +5,9 @@ using Microsoft.Xna.Framework;
 using Quasar;
 using Quasar.GUI;
 using System.Collections;
-using Quasar.Global.Extensions;
 using Quasar.Textures;
 using Quasar.Meshes;
 using Quasar.Coroutine;
-using Quasar.GUI.Controls.Dialog;
 using Quasar.Global;
 
 namespace ChibiDracula.Template.Controls

@@ -3,19 +3,11 @@ using Microsoft.Xna.Framework;
 using Quasar.Global;
 using Quasar.GUI.Controls.GroupControls;
 using Quasar.GUI.Elements;
-using Quasar.GUI.Layouts;
-using Quasar.GUI.Manager;
-using Quasar.GUI.Themes;
 using Quasar.Meshes;
 using Quasar.Meshes.Text;
 using Quasar.Textures;
-using Quasar.Xml.Animation;
 using Quasar.GameUtils.Items;
 using Quasar.Particles;
-using Quasar.Particles.Effectors;
-using Quasar.Particles.Effectors.Behaviors;
-using Quasar.Particles.Effectors.Generators;
-using Quasar.Particles.Renderers;
 using Quasar.GameUtils.Template;
 
 namespace ChibiDracula.Items.Game.HUD

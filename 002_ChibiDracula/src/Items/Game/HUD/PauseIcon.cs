@@ -3,7 +3,6 @@
  * the stage when picked. It grows toward 1.25 scale on hover or press and darkens while pressed.
  */
 using Quasar;
-using Quasar.Items;
 using ChibiDracula.Logic.Stage;
 using Microsoft.Xna.Framework;
 using Quasar.Global;

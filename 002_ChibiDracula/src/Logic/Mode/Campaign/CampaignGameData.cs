@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Quasar;
-using Quasar.Graphics;
 using Quasar.Scenes;
 using Quasar.GameUtils.Logic.Mode;
 using ChibiDracula.Logic.Stage.Entities;

@@ -6,7 +6,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using ChibiDracula.Logic.Stage.Entities;
-using Quasar.Graphs;
 
 namespace ChibiDracula.Logic.Stage.Components
 {

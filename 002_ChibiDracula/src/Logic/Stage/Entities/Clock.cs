@@ -1,7 +1,7 @@
 /*
  * Runs a repeating countdown of timeBetweenNoise milliseconds on a one-tile entity that carries a
- * tile-sized collision component. Update restarts the countdown from the current time whenever it
- * reaches zero.
+ * tile-sized collision component. Whenever the countdown reaches zero, Update makes noise at the
+ * clock and restarts the countdown from the current time.
  */
 using Microsoft.Xna.Framework;
 using Quasar.Meshes;
@@ -29,6 +29,7 @@ namespace ChibiDracula.Logic.Stage.Entities {
 
 		public override void Update() {
 			if (CountdownTimeLeft <= 0) {
+				MakeNoise(Position);
 				waitTime = Stage.Timer.TotalTime;
 			}
 

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework;
 using Quasar.Global;
 using Microsoft.Xna.Framework.Input;
 using Quasar.Input;
-using Quasar.Misc;
 
 namespace ChibiDracula.Logic.Stage.Entities
 {

@@ -6,7 +6,6 @@ using ChibiDracula.Meshes;
 using ChibiDracula.Logic.Path;
 using Quasar;
 using Quasar.Global;
-using Quasar.Effects;
 
 namespace ChibiDracula.Logic.Stage.Entities
 {

@@ -1,7 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using Quasar.Global.Shortcuts;
-using Quasar.Graphics.Particles;
 using Quasar.GUI.Controls;
 using Quasar.Meshes;
 using Quasar.Particles;

@@ -8,12 +8,8 @@ using System.Collections.Generic;
 using System.Linq;
 using ChibiDracula.Logic.Stage.Behaviors;
 using Microsoft.Xna.Framework;
-using Quasar.Events;
 using Quasar.Global;
-using Quasar.Timing;
-using Quasar.Graphs;
 using Quasar.Xml;
-using Quasar.Lingua;
 
 namespace ChibiDracula.Logic.Stage.Entities.NPCs
 {

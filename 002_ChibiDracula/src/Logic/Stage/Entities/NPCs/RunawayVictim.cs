@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using ChibiDracula.Logic.Stage.Behaviors;
 using Microsoft.Xna.Framework;
-using Quasar.Global.Shortcuts;
-using Quasar.Graphics.Particles;
 using Quasar.GUI.Controls;
 using Quasar.Particles;
 
