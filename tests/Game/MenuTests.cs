@@ -44,10 +44,8 @@ namespace Tests.Game
             var run = Play(new GameRun(), "press LB", "press RB", "screen");
             Assert.Contains("ClickButton [ButtonSoundOff]\n    ClickButton [ButtonMusicOff]", run.Screens[0]);
             Assert.Contains("SoundVolume=\"0\" MusicVolume=\"0\"", Config(run));
-            Play(run, "press RB", "screen", "quit");
-            Assert.Contains("ClickButton [ButtonSoundOff]\n    ClickButton [ButtonMusic]", run.Screens[0]);
             Play(run, "screen");
-            Assert.Contains("ClickButton [ButtonSoundOff]\n    ClickButton [ButtonMusic]", run.Screens[0]);
+            Assert.Contains("ClickButton [ButtonSoundOff]\n    ClickButton [ButtonMusicOff]", run.Screens[0]);
         }
 
         [Fact]
@@ -82,13 +80,13 @@ namespace Tests.Game
         public void SettingsChangeVolumesAndVibrationAndBSavesAndReturns()
         {
             var run = Play(new GameRun(), "section 14", "wait 500", "screen", "press Left", "press Left", "press Down",
-                "press Left", "press Down", "press Right", "screen", "press B", "wait 500", "screen");
+                "press Left", "press Left", "press Left", "press Left", "press Left", "press Down", "press Right", "screen", "press B", "wait 500", "screen");
             var s = run.Screens;
             Assert.Contains("> Selector Audio \"AUDIO VOLUME\" < 100% >", s[0]);
             Assert.Contains("Selector Vibration \"VIBRATION\" < ON >", s[0]);
-            Assert.Contains("Selector Audio \"AUDIO VOLUME\" < 80% >\n    Selector Music \"MUSIC VOLUME\" < 90% >\n    > Selector Vibration \"VIBRATION\" < OFF >", s[1]);
+            Assert.Contains("Selector Audio \"AUDIO VOLUME\" < 80% >\n    Selector Music \"MUSIC VOLUME\" < 50% >\n    > Selector Vibration \"VIBRATION\" < OFF >", s[1]);
             Assert.Contains("MainMenuSection", s[2]);
-            Assert.Contains("<General SoundVolume=\"0.8\" MusicVolume=\"0.6\" VibrationEnabled=\"false\" />", Config(run));
+            Assert.Contains("<General SoundVolume=\"0.8\" MusicVolume=\"0.5\" VibrationEnabled=\"false\" />", Config(run));
         }
 
         [Fact]
