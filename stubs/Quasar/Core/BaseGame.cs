@@ -69,11 +69,10 @@ namespace Quasar.GameUtils.Game
             LoadSection(GetSection(firstSection), true);
         }
 
-        /// <summary>One frame: the clock, the storage's posted actions, a pending section switch (the old one disposed; an unknown id is reported and ignored), the game's loop, then the section's enabled scenes updated and rendered.</summary>
+        /// <summary>One frame: the clock, a pending section switch (the old one disposed; an unknown id is reported and ignored), the storage's posted actions, the game's loop, then the section's enabled scenes updated and rendered.</summary>
         internal void Frame()
         {
             Global.Timer.DefaultTimer.Clock();
-            Storage.StorageManager.Instance?.Update();
             if (next != null || nextId != null)
             {
                 var section = next ?? GetSection(nextId.Value);
@@ -85,6 +84,7 @@ namespace Quasar.GameUtils.Game
                     LoadSection(section, true);
                 }
             }
+            Storage.StorageManager.Instance?.Update();
             MainLoop();
             CurrentSection?.UpdateScenes();
             CurrentSection?.RenderScenes();
