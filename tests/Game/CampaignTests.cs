@@ -192,14 +192,6 @@ namespace Tests.Game
             Assert.True(data.GetWorldData(1).Unlocked);
         }
 
-        class PaidStore : PlatformInterface
-        {
-            public override bool IsTrial => false;
-            public override bool IsGuideVisible => false;
-            public override void TryBuy(PlayerIndex player, Quasar.GUI.Layout layout) { }
-            public override void ShowSignIn(int panes, bool online) { }
-        }
-
         [Fact]
         public void OnlyAPaidGameShowsTheWorldsPastTheFirst()
         {

@@ -132,14 +132,6 @@ namespace Tests.Game
     [Collection("Campaign statics")]
     public class MenuStoreTests
     {
-        class PaidStore : PlatformInterface
-        {
-            public override bool IsTrial => false;
-            public override bool IsGuideVisible => false;
-            public override void TryBuy(PlayerIndex player, Quasar.GUI.Layout layout) { }
-            public override void ShowSignIn(int panes, bool online) { }
-        }
-
         [Fact]
         public void TheStoreStaysUnpaidSoTheBuyIconsStayUntilAPaidStoreHidesThem()
         {
