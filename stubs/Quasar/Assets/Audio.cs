@@ -1,6 +1,5 @@
 // Stand-in for the maker's engine (Quasar.*): volumes, sound effects and sound managers (they play nothing; they keep volumes and state).
 using System;
-using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -43,35 +42,28 @@ namespace Quasar.Audios
 
     public class PooledAudio
     {
-        readonly SimpleAudio audio;
-        public PooledAudio(SoundEffect effect, int count) { audio = new SimpleAudio(effect); }
-        public void Start() { audio.Start(); }
-        public void Start(float volume) { audio.Start(volume); }
+        public PooledAudio(SoundEffect effect, int count) { }
+        public void Start() { }
+        public void Start(float volume) { }
     }
 }
 namespace Quasar.GameUtils.Audio
 {
     public partial class SoundManager : IDisposable
     {
-        readonly Dictionary<string, PooledAudio> sounds = new Dictionary<string, PooledAudio>();
-        public float OuterRadius { get; set; } = 512;
-        public float InnerRadius { get; set; } = 128;
+        public float OuterRadius { get; set; }
+        public float InnerRadius { get; set; }
         public Transform Listener { get; set; } = new Transform();
 
         public void AddSoundsFromDefinition(string name) { }
-        public void AddSound(string id) { AddPooledSound(id, 1); }
-        public void AddPooledSound(string id, int count) { sounds[id] = new PooledAudio(SoundEffectManager.SoundEffects[id], count); }
-        PooledAudio Get(string id) => sounds.TryGetValue(id, out var a) ? a : sounds[id] = new PooledAudio(SoundEffectManager.SoundEffects[id], 1);
-        public void Play(string id) { Get(id).Start(); }
-        public void Play(string id, Vector3 position) { Get(id).Start(Attenuation(position)); }
+        public void AddSound(string id) { }
+        public void AddPooledSound(string id, int count) { }
+        public void Play(string id) { }
+        public void Play(string id, Vector3 position) { }
 
         /// <summary>Sets the audio's volume by its distance to the listener: full inside InnerRadius, none past OuterRadius.</summary>
-        public void ApplyLocation(SimpleAudio audio, Vector3 position) { audio.Volume = Attenuation(position); }
-        float Attenuation(Vector3 position)
-        {
-            float d = Vector3.Distance(position, Listener.WorldTranslation);
-            return MathHelper.Clamp(1f - (d - InnerRadius) / Math.Max(1f, OuterRadius - InnerRadius), 0f, 1f);
-        }
-        public void Dispose() { sounds.Clear(); }
+        public void ApplyLocation(SimpleAudio audio, Vector3 position) =>
+            audio.Volume = MathHelper.Clamp(1f - (Vector3.Distance(position, Listener.WorldTranslation) - InnerRadius) / (OuterRadius - InnerRadius), 0f, 1f);
+        public void Dispose() { }
     }
 }

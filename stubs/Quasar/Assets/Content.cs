@@ -15,11 +15,7 @@ namespace Quasar.ContentPipeline
         /// <summary>The full path of a content file: Content/name+extension beside the running program.</summary>
         public static string PathOf(string name, string extension) => Path.Combine(AppContext.BaseDirectory, "Content", name + extension);
 
-        /// <summary>Loads an asset; XmlSource reads Content/name.xml.</summary>
-        public T Load<T>(string name) where T : class
-        {
-            if (typeof(T) == typeof(XmlSource)) return new XmlSource(File.ReadAllText(PathOf(name, ".xml"))) as T;
-            throw new NotSupportedException("The stand-in content manager loads XmlSource only: " + typeof(T).Name);
-        }
+        /// <summary>Loads an asset: the callers load XmlSource only, read from Content/name.xml.</summary>
+        public T Load<T>(string name) where T : class => new XmlSource(File.ReadAllText(PathOf(name, ".xml"))) as T;
     }
 }

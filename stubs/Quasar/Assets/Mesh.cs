@@ -23,16 +23,15 @@ namespace Quasar
         public Priority RenderPriority { get; set; }
         public Shader Shader { get; set; }
         public Vector3 Diffuse { get; set; } = Vector3.One;
-        public bool ForcedAlpha { get; private set; }
-        public void SetForcedAlpha(bool forced) { ForcedAlpha = forced; }
+        public void SetForcedAlpha(bool forced) { }
     }
 }
 namespace Quasar.Shaders
 {
-    public class Shader { public string Name { get; } public Shader(string name) { Name = name; } }
+    public class Shader { }
     public static class ShaderManager
     {
-        public static Placeholders<Shader> Shaders { get; } = new Placeholders<Shader>(n => new Shader(n));
+        public static Placeholders<Shader> Shaders { get; } = new Placeholders<Shader>(n => new Shader());
     }
 }
 namespace Quasar.Meshes

@@ -45,10 +45,9 @@ namespace Quasar.Meshes
             public float Rotation;
             public void SetTile(AtlasDefinition atlas, string tile) { Size = atlas.TileSize(tile); }
         }
-        readonly List<RectangleData> rectangles = new List<RectangleData>();
         public RectangleListMesh(int capacity, AtlasDefinition atlas) { materials.Add(new Material()); }
         public RectangleListMesh(int capacity, Texture2D texture) { materials.Add(new Material()); Texture = texture; }
-        public void AddRectangle(ref RectangleData data) { rectangles.Add(data); }
+        public void AddRectangle(ref RectangleData data) { }
         public void UpdateData() { }
     }
 

@@ -1,6 +1,5 @@
 // Stand-in for the maker's engine (Quasar.*): particle systems, placeholders for any name (they emit nothing).
 using Microsoft.Xna.Framework;
-using Quasar.Global;
 
 namespace Quasar.Particles
 {

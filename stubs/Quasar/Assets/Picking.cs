@@ -9,7 +9,7 @@ namespace Quasar.Picking
 {
     public partial class PickBehavior
     {
-        public enum PickState { NotPicked, Entering, Hover, Pressed, Leaving }
+        public enum PickState { NotPicked, Entering, Hover, Pressed }
         public PickState State { get; protected set; }
         public float ZValue { get; set; }
         public event Action<Vector3> OnPick;

@@ -1,9 +1,4 @@
 // Stand-in for the maker's engine (Quasar.*): declarations of the assets area (meshes, textures, audio, content, tiled maps, storage, config, game mode).
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using Microsoft.Xna.Framework;
-
 namespace Quasar.Meshes
 {
     public partial class Mesh { }

@@ -1,4 +1,4 @@
-// Stand-in for the maker's engine (Quasar.*): sprite animations, placeholders for any name (the item shows its sprite sheet and keeps its current animation).
+// Stand-in for the maker's engine (Quasar.*): sprite animations, placeholders for any name (the item shows its sprite sheet).
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Quasar.Global;
@@ -26,9 +26,8 @@ namespace Quasar.Animation
 
     public partial class SpriteAnimationItem
     {
-        public string CurrentAnimation { get; private set; }
         public SpriteAnimationItem(SpriteAnimationSet set, Texture texture, Vector2 size) { addMesh(new Sized2DRectangleMesh(size, texture as Texture2D)); }
         public SpriteAnimationItem(SpriteAnimationSet set, Texture texture, Int2 size) : this(set, texture, new Vector2(size.X, size.Y)) { }
-        public void startAnimation(string name) { CurrentAnimation = name; }
+        public void startAnimation(string name) { }
     }
 }

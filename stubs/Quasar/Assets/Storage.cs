@@ -1,7 +1,6 @@
 // Stand-in for the maker's engine (Quasar.*): save storage, a folder under the user's local application data; and the config file kept there.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
@@ -94,13 +93,9 @@ namespace Quasar.GameUtils.Config
         {
             var folder = StorageManager.Instance.Folder;
             if (!folder.FileExists(file)) return;
-            try
-            {
-                XElement doc;
-                using (var st = folder.OpenFile(file, FileMode.Open)) doc = XElement.Load(st);
-                foreach (var s in sections) if (doc.Element(GeneralConfigSection.Name) is XElement e) s.FromXml(e);
-            }
-            catch (Exception) { }
+            XElement doc;
+            using (var st = folder.OpenFile(file, FileMode.Open)) doc = XElement.Load(st);
+            foreach (var s in sections) s.FromXml(doc.Element(GeneralConfigSection.Name));
         }
     }
 
@@ -118,9 +113,9 @@ namespace Quasar.GameUtils.Config
         internal XElement ToXml() => new XElement(Name, new XAttribute("SoundVolume", SoundVolume), new XAttribute("MusicVolume", MusicVolume), new XAttribute("VibrationEnabled", VibrationEnabled));
         internal void FromXml(XElement e)
         {
-            SoundVolume = float.Parse((string)e.Attribute("SoundVolume") ?? "1", CultureInfo.InvariantCulture);
-            MusicVolume = float.Parse((string)e.Attribute("MusicVolume") ?? "1", CultureInfo.InvariantCulture);
-            VibrationEnabled = (bool?)e.Attribute("VibrationEnabled") ?? true;
+            SoundVolume = (float)e.Attribute("SoundVolume");
+            MusicVolume = (float)e.Attribute("MusicVolume");
+            VibrationEnabled = (bool)e.Attribute("VibrationEnabled");
         }
     }
 }

@@ -6,18 +6,16 @@ using Quasar.Global;
 
 namespace Quasar.Fonts
 {
-    /// <summary>A placeholder font, known by its name.</summary>
+    /// <summary>A placeholder font, for any name.</summary>
     public class Font
     {
-        public string Name { get; }
-        public Font(string name) { Name = name; }
-        public static implicit operator Font(string name) => new Font(name);
+        public static implicit operator Font(string name) => new Font();
     }
 }
 namespace Quasar.Meshes.Text
 {
-    public enum HorizontalAlignment { Left, Center, Right, Centered = Center }
-    public enum VerticalAlignment { Top, Center, Bottom, Centered = Center }
+    public enum HorizontalAlignment { Center, Right, Centered = Center }
+    public enum VerticalAlignment { Center, Bottom, Centered = Center }
 
     public class TextDrawProperties
     {

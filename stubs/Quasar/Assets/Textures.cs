@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Quasar.Shaders;
 
 namespace Quasar.Textures
 {
@@ -18,7 +17,7 @@ namespace Quasar.Textures
             var t = (Texture2D)RuntimeHelpers.GetUninitializedObject(typeof(Texture2D));
             GC.SuppressFinalize(t);
             foreach (var f in new[] { "width", "height" })
-                typeof(Texture2D).GetField(f, BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(t, 64);
+                typeof(Texture2D).GetField(f, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(t, 64);
             t.Name = name;
             return t;
         }

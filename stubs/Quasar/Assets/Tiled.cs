@@ -1,9 +1,6 @@
-// Stand-in for the maker's engine (Quasar.*): Tiled maps, read from Content/name.tmx (Tiled's TMX format: tile layers, object layers, shapes).
-using System;
+// Stand-in for the maker's engine (Quasar.*): Tiled maps, read from Content/name.tmx (Tiled's TMX format as the shipped maps use it: tile layers, object layers, shapes).
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
@@ -15,7 +12,7 @@ namespace Quasar.Xml.Tiled
     public class TileSet
     {
         public string Name;
-        public int FirstGid, Margin, Spacing;
+        public int Margin, Spacing;
         public Int2 TileSize;
     }
 
@@ -59,85 +56,45 @@ namespace Quasar.Xml.Tiled
 
         public Layer GetLayer(string name) => Layers.FirstOrDefault(l => l.Name == name);
 
-        static string Attr(XElement e, string name, string def = null) => (string)e.Attribute(name) ?? def;
+        static string Attr(XElement e, string name) => (string)e.Attribute(name);
+        static int Int(XElement e, string name) => (int?)e.Attribute(name) ?? 0;
         static float Num(string s) => float.Parse(s, CultureInfo.InvariantCulture);
-        static float Num(XElement e, string name, float def = 0) => e.Attribute(name) != null ? Num(Attr(e, name)) : def;
 
-        static void ReadLayer(Layer layer, XElement e)
-        {
-            layer.Name = Attr(e, "name");
-            layer.Visible = Attr(e, "visible") != "0";
-            layer.Opacity = Num(e, "opacity", 1);
-            ReadProperties(layer.Properties, e);
-        }
-
-        static void ReadProperties(Dictionary<string, string> props, XElement e)
-        {
-            foreach (var p in e.Elements("properties").Elements("property"))
-                props[Attr(p, "name")] = Attr(p, "value") ?? p.Value;
-        }
-
-        /// <summary>A tile layer's gids (flip flags cleared): csv, base64 (plain, zlib or gzip) or tile elements.</summary>
-        static int[] ReadData(XElement data)
-        {
-            static int Gid(uint g) => (int)(g & 0x1FFFFFFF);
-            string text = data.Value.Trim();
-            if (Attr(data, "encoding") == "csv")
-                return text.Split(new[] { ',', '\n', '\r', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(s => Gid(uint.Parse(s))).ToArray();
-            if (Attr(data, "encoding") != "base64") return data.Elements("tile").Select(t => Gid(uint.Parse(Attr(t, "gid", "0")))).ToArray();
-            Stream st = new MemoryStream(Convert.FromBase64String(text)), bytes = new MemoryStream();
-            if (Attr(data, "compression") == "zlib") st = new ZLibStream(st, CompressionMode.Decompress);
-            else if (Attr(data, "compression") == "gzip") st = new GZipStream(st, CompressionMode.Decompress);
-            st.CopyTo(bytes);
-            var raw = ((MemoryStream)bytes).ToArray();
-            return Enumerable.Range(0, raw.Length / 4).Select(i => Gid(BitConverter.ToUInt32(raw, i * 4))).ToArray();
-        }
-
-        static Vector2[] ReadPoints(string points) => points.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split(',')).Select(xy => new Vector2(Num(xy[0]), Num(xy[1]))).ToArray();
-
-        /// <summary>Reads Content/name.tmx.</summary>
+        /// <summary>
+        /// Reads Content/name.tmx, as the shipped maps are written: map and tile size, one tileset, tile layers in csv,
+        /// object layers of rectangles, points, polygons and polylines (a Polygon) and ellipses, with name, type and
+        /// properties; visible="0" disables a shape.
+        /// </summary>
         public static TiledLevel Load(string name)
         {
-            string file = ContentManager.PathOf(name, ".tmx");
-            var map = XDocument.Load(file).Root;
+            var map = XDocument.Load(ContentManager.PathOf(name, ".tmx")).Root;
             var level = new TiledLevel();
-            level.TileCount = new Int2((int)Num(map, "width"), (int)Num(map, "height"));
-            level.TileSize = new Int2((int)Num(map, "tilewidth"), (int)Num(map, "tileheight"));
+            level.TileCount = new Int2(Int(map, "width"), Int(map, "height"));
+            level.TileSize = new Int2(Int(map, "tilewidth"), Int(map, "tileheight"));
             level.Size = new Vector2(level.TileCount.X * level.TileSize.X, level.TileCount.Y * level.TileSize.Y);
             foreach (var e in map.Elements())
             {
                 switch (e.Name.LocalName)
                 {
                     case "tileset":
-                        var ts = e;
-                        if (Attr(e, "source") != null) ts = XDocument.Load(Path.Combine(Path.GetDirectoryName(file), Attr(e, "source"))).Root;
-                        level.TileSets.Add(new TileSet
-                        {
-                            Name = Attr(ts, "name"), FirstGid = (int)Num(e, "firstgid", 1), Margin = (int)Num(ts, "margin"), Spacing = (int)Num(ts, "spacing"),
-                            TileSize = new Int2((int)Num(ts, "tilewidth"), (int)Num(ts, "tileheight"))
-                        });
+                        level.TileSets.Add(new TileSet { Name = Attr(e, "name"), TileSize = new Int2(Int(e, "tilewidth"), Int(e, "tileheight")) });
                         break;
                     case "layer":
-                        var tl = new TileMapLayer();
-                        ReadLayer(tl, e);
-                        tl.TileData = ReadData(e.Element("data"));
-                        int gid = tl.TileData.FirstOrDefault(g => g > 0);
-                        tl.TileSetIndex = Math.Max(0, level.TileSets.FindLastIndex(t => t.FirstGid <= gid));
-                        level.Layers.Add(tl);
+                        level.Layers.Add(new TileMapLayer { Name = Attr(e, "name"), TileData = e.Element("data").Value.Split(',').Select(int.Parse).ToArray() });
                         break;
                     case "objectgroup":
-                        var sl = new ShapeLayer();
-                        ReadLayer(sl, e);
+                        var sl = new ShapeLayer { Name = Attr(e, "name") };
                         foreach (var o in e.Elements("object"))
                         {
-                            var poly = o.Element("polygon") ?? o.Element("polyline");
-                            Shape shape = poly != null ? new Polygon { Points = ReadPoints(Attr(poly, "points")) } : o.Element("ellipse") != null ? new Ellipse() : new Shape();
+                            var line = o.Element("polygon") ?? o.Element("polyline");
+                            Shape shape = line != null ? new Polygon { Points = Attr(line, "points").Split(' ').Select(p => p.Split(',')).Select(xy => new Vector2(Num(xy[0]), Num(xy[1]))).ToArray() }
+                                : o.Element("ellipse") != null ? new Ellipse() : new Shape();
                             shape.Name = Attr(o, "name");
-                            shape.Type = Attr(o, "type") ?? Attr(o, "class");
-                            shape.Position = new Int2((int)Math.Round(Num(o, "x")), (int)Math.Round(Num(o, "y")));
-                            shape.Size = new Int2((int)Math.Round(Num(o, "width")), (int)Math.Round(Num(o, "height")));
+                            shape.Type = Attr(o, "type");
+                            shape.Position = new Int2(Int(o, "x"), Int(o, "y"));
+                            shape.Size = new Int2(Int(o, "width"), Int(o, "height"));
                             shape.Enabled = Attr(o, "visible") != "0";
-                            ReadProperties(shape.Properties, o);
+                            foreach (var p in o.Elements("properties").Elements("property")) shape.Properties[Attr(p, "name")] = Attr(p, "value");
                             sl.Shapes.Add(shape);
                         }
                         level.Layers.Add(sl);

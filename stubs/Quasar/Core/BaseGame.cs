@@ -10,7 +10,7 @@ using Quasar.Input;
 
 namespace Quasar.GameUtils.Game
 {
-    public enum GameSectionIds { MainMenu = 0, Logo = 3, Stage = 12, LoadStageSection = 13, Settings = 14, Extras = 15, GraphicsSettings = 22, WorldSelect = 23, Comic = 24, LevelSelect = 25 }
+    public enum GameSectionIds { MainMenu = 0, Stage = 12, LoadStageSection = 13, Settings = 14, GraphicsSettings = 22, LevelSelect = 25 }
 
     public partial class BaseGame : IDisposable
     {
@@ -43,7 +43,7 @@ namespace Quasar.GameUtils.Game
         protected virtual void LoadSection(GameSection section, bool initSection)
         {
             CurrentSection = section;
-            if (initSection) section.InitSection();
+            section.InitSection();
         }
 
         /// <summary>Runs the current section's loop.</summary>

@@ -57,7 +57,7 @@ namespace Quasar.Coroutine
             float t;
             do
             {
-                t = ms <= 0 ? 1f : GameMath.Saturate(Global.Timer.DefaultTimer.TimeSince(start) / ms);
+                t = GameMath.Saturate(Global.Timer.DefaultTimer.TimeSince(start) / ms);
                 setter(from + (to - from) * Ease(type, t));
                 if (t < 1f) yield return null;
             } while (t < 1f);

@@ -79,11 +79,10 @@ namespace Quasar.Global
 
         public static string IntToString(int i) => i.ToString(CultureInfo.InvariantCulture);
         public static int ParseInt(string s, int defaultValue) => int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : defaultValue;
-        /// <summary>Adds to <paramref name="list"/> the ints of <paramref name="s"/> (separated by commas, semicolons or spaces), after clearing it if asked.</summary>
+        /// <summary>Adds to <paramref name="list"/> the comma-separated ints of <paramref name="s"/>.</summary>
         public static void ParseIntList(string s, List<int> list, bool clear)
         {
-            if (clear) list.Clear();
-            foreach (var p in s.Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries)) list.Add(int.Parse(p, CultureInfo.InvariantCulture));
+            foreach (var p in s.Split(',')) list.Add(int.Parse(p, CultureInfo.InvariantCulture));
         }
 
         public static partial class Tween

@@ -7,7 +7,7 @@ using Quasar.Render;
 
 namespace Quasar.GameUtils.Sections
 {
-    public enum SectionHibernationTime { NoHibernation, ShortHibernation, MediumHibernation, LongHibernation }
+    public enum SectionHibernationTime { MediumHibernation }
     /// <summary>A fading section's fader: FadeOut while it clears as the section opens, FadeIn while it covers the section before the next one.</summary>
     public enum FadeState { None, FadeIn, FadeOut }
 

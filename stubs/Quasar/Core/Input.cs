@@ -7,30 +7,28 @@ namespace Quasar.Input
 {
     public partial class Gamepad
     {
-        public enum DeadZoneTypes { None, Axial, Circular }
+        public enum DeadZoneTypes { Circular }
         public class DeadZoneSetting
         {
-            public DeadZoneTypes Type; public float Size, Other;
-            public DeadZoneSetting(DeadZoneTypes type, float size, float other) { Type = type; Size = size; Other = other; }
+            public float Size;
+            public DeadZoneSetting(DeadZoneTypes type, float size, float other) { Size = size; }
         }
 
         public static bool VibrationEnabled = true;
-        static readonly Gamepad[] pads = { new Gamepad(PlayerIndex.One), new Gamepad(PlayerIndex.Two), new Gamepad(PlayerIndex.Three), new Gamepad(PlayerIndex.Four) };
-        public static Gamepad Instance(PlayerIndex index) => pads[(int)index];
+        /// <summary>The one pad (the game only ever asks for PlayerIndex.One's).</summary>
+        internal static Gamepad Pad { get; } = new Gamepad();
+        public static Gamepad Instance(PlayerIndex index) => Pad;
 
-        public PlayerIndex Index { get; }
-        public bool Connected => Index == PlayerIndex.One;
+        public bool Connected => true;
         internal Buttons Down, WasDown;
         internal Vector2 Stick;
-        Gamepad(PlayerIndex index) { Index = index; }
+        Gamepad() { }
 
         public void vibrateFor(float left, float right, int ms) { }
 
-        internal static Gamepad Pad => pads[0];
         /// <summary>The stand-in pad's state for the next frame (set by the loop).</summary>
         internal static void SetState(Buttons down, Vector2 stick) { Pad.WasDown = Pad.Down; Pad.Down = down; Pad.Stick = stick; }
         internal bool IsDown(Buttons b) => (Down & b) != 0;
-        internal bool Pressed(Buttons b) => (Down & b) != 0 && (WasDown & b) == 0;
         internal bool Released(Buttons b) => (Down & b) == 0 && (WasDown & b) != 0;
     }
 
@@ -81,24 +79,20 @@ namespace Quasar.Input
 
         public static bool MenuInteract() => Read(Buttons.A, out _);
         public static bool MenuInteract(out PlayerIndex index) => Read(Buttons.A, out index);
+        // The unused flag only sets this overload apart from the out one (C# cannot overload on ref against out).
         public static bool MenuInteract(ref PlayerIndex index, bool unused = false) => Read(Buttons.A, out index);
         public static bool MenuCancel() => Read(Buttons.B | Buttons.Back, out _);
         public static bool MenuCancel(out PlayerIndex index) => Read(Buttons.B | Buttons.Back, out index);
         public static bool MenuSecondary() => Read(Buttons.X, out _);
-        public static bool MenuSecondary(out PlayerIndex index) => Read(Buttons.X, out index);
         public static bool MenuTerciary(ref PlayerIndex index) => Read(Buttons.Y, out index);
         public static bool MenuPrevPage(ref PlayerIndex index) => Read(Buttons.LeftShoulder, out index);
         public static bool MenuNextPage(ref PlayerIndex index) => Read(Buttons.RightShoulder, out index);
-        public static bool MenuStart(PlayerIndex index) => index == PlayerIndex.One && Read(Buttons.Start, out _);
+        public static bool MenuStart(PlayerIndex index) => Read(Buttons.Start, out _);
         public static bool MenuStart(out PlayerIndex index) => Read(Buttons.Start, out index);
         public static bool MenuUpRepeat() => Read(Buttons.DPadUp, out _, true);
-        public static bool MenuUpRepeat(out PlayerIndex index) => Read(Buttons.DPadUp, out index, true);
         public static bool MenuDownRepeat() => Read(Buttons.DPadDown, out _, true);
-        public static bool MenuDownRepeat(out PlayerIndex index) => Read(Buttons.DPadDown, out index, true);
         public static bool MenuLeftRepeat() => Read(Buttons.DPadLeft, out _, true);
-        public static bool MenuLeftRepeat(out PlayerIndex index) => Read(Buttons.DPadLeft, out index, true);
         public static bool MenuRightRepeat() => Read(Buttons.DPadRight, out _, true);
-        public static bool MenuRightRepeat(out PlayerIndex index) => Read(Buttons.DPadRight, out index, true);
     }
 
     /// <summary>The player's own reading of a pad (not consumed by menu reads; the release of a press a menu took is not seen).</summary>

@@ -15,7 +15,6 @@ namespace Quasar.Global
         public static implicit operator Vector2(Int2 v) => v.ToVector2();
         public static Vector2 operator *(Int2 a, float f) => a.ToVector2() * f;
         public static Int2 operator +(Int2 a, Int2 b) => new Int2(a.X + b.X, a.Y + b.Y);
-        public static Int2 operator -(Int2 a, Int2 b) => new Int2(a.X - b.X, a.Y - b.Y);
         public static bool operator ==(Int2 a, Int2 b) => a.X == b.X && a.Y == b.Y;
         public static bool operator !=(Int2 a, Int2 b) => !(a == b);
         public bool Equals(Int2 other) => this == other;

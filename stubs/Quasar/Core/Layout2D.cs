@@ -7,8 +7,6 @@ namespace Quasar.Global
     public partial class Layout2D
     {
         public Vector2 position, size;
-        public Vector2 Position { get => position; set => position = value; }
-        public Vector2 Size { get => size; set => size = value; }
 
         public Layout2D(Vector2 size) : this(Vector2.Zero, size) { }
         public Layout2D(Vector2 position, Vector2 size) { this.position = position; this.size = size; }

@@ -9,9 +9,7 @@ namespace Quasar.Global
         readonly IComparer<T> comparer;
 
         public PriorityQueue(IComparer<T> comparer) { this.comparer = comparer; }
-        public int Count => heap.Count;
         public void Clear() => heap.Clear();
-        public T Peek() => heap[0];
 
         public void Push(T item) { heap.Add(item); Up(heap.Count - 1); }
         /// <summary>Removes and returns the least item.</summary>

@@ -1,7 +1,6 @@
 // Stand-in for the maker's engine (Quasar.*): RenderItem, an element that carries meshes and is rendered.
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using Quasar.Global;
 using Quasar.Meshes;
 
 namespace Quasar

@@ -77,8 +77,7 @@ namespace Quasar.Elements
     }
     public class Light : Element
     {
-        public Vector3 Color;
-        public Light(Vector3 color) { Color = color; }
+        public Light(Vector3 color) { }
     }
 }
 namespace Quasar.Elements.Cameras

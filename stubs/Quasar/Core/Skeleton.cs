@@ -1,9 +1,4 @@
 // Stand-in for the maker's engine (Quasar.*): declarations of the core area (game, sections, scenes, items, input, time, maths).
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using Microsoft.Xna.Framework;
-
 namespace Quasar
 {
     public partial class RenderItem : Quasar.Global.Element { }
@@ -39,7 +34,7 @@ namespace Quasar.Input
 {
     public partial class DefaultXboxGamepadGroup { }
     public partial class PointDevice { }
-    public enum PointStatus { Pressed, Released, Down, Up }
+    public enum PointStatus { }
 }
 namespace Quasar.GameUtils.Game { public partial class BaseGame { } }
 namespace Quasar.GameUtils.Sections

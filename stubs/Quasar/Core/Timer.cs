@@ -8,7 +8,7 @@ namespace Quasar.Global
         /// <summary>The engine's clock, advanced once a frame.</summary>
         public static Timer DefaultTimer { get; } = new Timer();
         /// <summary>The length of a frame of game time, in ms (the stand-in runs at 60 frames per second).</summary>
-        public static float FrameInterval = 1000f / 60f;
+        const float FrameInterval = 1000f / 60f;
 
         double total;
         bool paused;

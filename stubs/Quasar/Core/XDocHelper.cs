@@ -15,17 +15,16 @@ namespace Quasar.Global
 
         public static bool HasAttribute(this XElement xe, string name) => xe.Attribute(name) != null;
         public static string GetAttribute(this XElement xe, string name, string defaultValue = null) => xe.Attribute(name)?.Value ?? defaultValue;
-        public static int ParseIntAttribute(this XElement xe, string name) => int.Parse(GetAttribute(xe, name) ?? "0", C);
-        public static float ParseFloatAttribute(this XElement xe, string name) => float.Parse(GetAttribute(xe, name) ?? "0", C);
-        public static bool ParseBoolAttribute(this XElement xe, string name) => bool.TryParse(GetAttribute(xe, name), out var b) && b;
+        public static int ParseIntAttribute(this XElement xe, string name) => int.Parse(GetAttribute(xe, name), C);
+        public static float ParseFloatAttribute(this XElement xe, string name) => float.Parse(GetAttribute(xe, name), C);
+        public static bool ParseBoolAttribute(this XElement xe, string name) => bool.Parse(GetAttribute(xe, name));
         /// <summary>"x,y"</summary>
-        public static Vector2 ParseVector2Attribute(this XElement xe, string name) => ParseVector2(GetAttribute(xe, name) ?? "0,0");
+        public static Vector2 ParseVector2Attribute(this XElement xe, string name) => ParseVector2(GetAttribute(xe, name));
         /// <summary>"x,y x,y ..."</summary>
-        public static List<Vector2> ParseVector2ListAttribute(this XElement xe, string name) =>
-            (GetAttribute(xe, name) ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(ParseVector2).ToList();
-        /// <summary>Up, Down, Left or Right (any case); null when absent.</summary>
+        public static List<Vector2> ParseVector2ListAttribute(this XElement xe, string name) => GetAttribute(xe, name).Split(' ').Select(ParseVector2).ToList();
+        /// <summary>Up, Down, Left or Right; null when absent.</summary>
         public static GameMath.Direction? ParseDirectionAttribute(this XElement xe, string name) =>
-            GetAttribute(xe, name) is string s ? Enum.Parse<GameMath.Direction>(s, true) : null;
+            GetAttribute(xe, name) is string s ? Enum.Parse<GameMath.Direction>(s) : null;
 
         public static void SetBoolAttribute(this XElement xe, string name, bool value) => xe.SetAttributeValue(name, value ? "true" : "false");
         public static void SetIntAttribute(this XElement xe, string name, int value) => xe.SetAttributeValue(name, value.ToString(C));

@@ -55,15 +55,15 @@ namespace Quasar.GUI.Controls
         public override string ControlType => "ClickButton";
     }
 
-    public enum GroupNavigateMode { Vertical, Horizontal, Both }
-    public enum GroupHorizontalLayoutMode { Center, Expand }
+    public enum GroupNavigateMode { Both }
+    public enum GroupHorizontalLayoutMode { Expand }
 
     public class GroupConfiguration
     {
         public bool Loop;
         public GroupNavigateMode NavigateMode;
         public GroupHorizontalLayoutMode HorizontalMode;
-        public Vector2 Position, ControlSize = new Vector2(384, 80);
+        public Vector2 Position, ControlSize;
         public float Margin;
     }
 
@@ -72,10 +72,10 @@ namespace Quasar.GUI.Controls
         public static GroupConfigurationManager Config { get; } = new GroupConfigurationManager();
         readonly Dictionary<string, GroupConfiguration> configs = new Dictionary<string, GroupConfiguration>();
         public void AddConfig(string id, GroupConfiguration config) => configs[id] = config;
-        internal GroupConfiguration Get(string id) => id != null && configs.TryGetValue(id, out var c) ? c : new GroupConfiguration();
+        internal GroupConfiguration Get(string id) => configs[id];
     }
 
-    /// <summary>A vertical list of buttons and selectors; up/down move the focus, B raises OnCancel.</summary>
+    /// <summary>A vertical list of buttons and selectors; up/down move the focus (round the ends), B raises OnCancel.</summary>
     public partial class Group
     {
         public List<GroupControl> Controls { get; } = new List<GroupControl>();
@@ -97,14 +97,8 @@ namespace Quasar.GUI.Controls
 
         public override void Update()
         {
-            int n = Controls.Count;
-            if (n == 0) return;
-            int move = (InputManager.MenuDownRepeat() ? 1 : 0) - (InputManager.MenuUpRepeat() ? 1 : 0);
-            if (move != 0)
-            {
-                int next = FocusIndex + move;
-                FocusIndex = Config.Loop ? (next + n) % n : Math.Clamp(next, 0, n - 1);
-            }
+            int n = Controls.Count, move = (InputManager.MenuDownRepeat() ? 1 : 0) - (InputManager.MenuUpRepeat() ? 1 : 0);
+            if (move != 0) FocusIndex = (FocusIndex + move + n) % n;
             FocusedControl.Update();
             if (OnCancel != null && InputManager.MenuCancel(out var p) && !OnCancel(this, p)) Layout.Cancel(p);
         }
@@ -149,14 +143,14 @@ namespace Quasar.GUI.Controls.GroupControls
 
         public Selector(Layout layout, string id, string text, bool loop) : base(layout, id, text) { this.loop = loop; }
         public override string ControlType => "Selector";
-        public string CurrentText => CurrentOption >= 0 && CurrentOption < options.Count ? options[CurrentOption] : "";
+        public string CurrentText => options[CurrentOption];
         public void addOption(int value, string text) => options.Add(text);
 
         public override void Update()
         {
             int n = options.Count, move = (InputManager.MenuRightRepeat() ? 1 : 0) - (InputManager.MenuLeftRepeat() ? 1 : 0);
             int next = CurrentOption + move;
-            next = loop ? (next + n) % Math.Max(n, 1) : Math.Clamp(next, 0, Math.Max(n - 1, 0));
+            next = loop ? (next + n) % n : Math.Clamp(next, 0, n - 1);
             if (move != 0 && next != CurrentOption)
             {
                 CurrentOption = next;

@@ -1,7 +1,5 @@
 // Stand-in for the maker's engine (Quasar.*): the string table (Content/Strings.xml) and the Translate() extension.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Xml.Linq;
 
 namespace Quasar.Language
@@ -10,7 +8,7 @@ namespace Quasar.Language
     {
         static TextTable texts;
         /// <summary>The English table, read on first use from Content/Strings.xml: &lt;Strings&gt;&lt;Text key="..."&gt;text&lt;/Text&gt;...</summary>
-        public static TextTable Texts => texts ??= new TextTable(Path.Combine(AppContext.BaseDirectory, "Content", "Strings.xml"));
+        public static TextTable Texts => texts ??= new TextTable(ContentPipeline.ContentManager.PathOf("Strings", ".xml"));
     }
 
     public class TextTable
@@ -18,7 +16,6 @@ namespace Quasar.Language
         readonly Dictionary<string, string> texts = new Dictionary<string, string>();
         internal TextTable(string file)
         {
-            if (!File.Exists(file)) return;
             foreach (var e in XElement.Load(file).Elements("Text")) texts[(string)e.Attribute("key")] = e.Value;
         }
         /// <summary>The text for <paramref name="key"/>; the key itself when the table has none.</summary>

@@ -32,7 +32,7 @@ namespace Quasar.GUI
         public Button AddButton(Group group, string id, string text, Action<Button, PlayerIndex> handler)
         {
             var b = new Button(this, id, text);
-            if (handler != null) b.OnInteraction += handler;
+            b.OnInteraction += handler;
             group.AddControl(b);
             return b;
         }
@@ -49,7 +49,6 @@ namespace Quasar.GUI
         /// <summary>Hides the top modal control, then lets it finish if it is a dialog.</summary>
         public void HideModal()
         {
-            if (Modals.Count == 0) return;
             var m = Modals[^1];
             Modals.RemoveAt(Modals.Count - 1);
             (m as IModalDialog)?.FinishDialog();

@@ -1,7 +1,5 @@
 // Stand-in for the maker's engine (Quasar.*): MiGUI layout definitions (read from Content/<name>.xml), their decorations and LayoutItem, which draws one.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
@@ -42,16 +40,15 @@ namespace Quasar.GameUtils.MiGUI.Definition
     public partial class Layout : LayoutNode
     {
         /// <summary>
-        /// Reads Content/<paramref name="name"/>.xml: a root element (optional width and height: the size it was
-        /// designed for, scaled to <paramref name="size"/>) whose nested elements are nodes: Image (content),
-        /// AtlasImage (its tile is its id), TextArea (text, scale), any other name a plain node; each with id, x, y
-        /// (centre), width, height.
+        /// Reads Content/<paramref name="name"/>.xml: a root element (width and height: the size it was designed
+        /// for, scaled to <paramref name="size"/>) whose nested elements are nodes: Image (content), AtlasImage (its
+        /// tile is its id), TextArea (text), any other name a plain node; each with id, x, y (centre), width, height.
         /// </summary>
         public static Layout Load(string name, Vector2 size)
         {
-            var root = XElement.Load(Path.Combine(AppContext.BaseDirectory, "Content", name + ".xml"));
-            float F(XElement e, string a, float d = 0) => (float?)e.Attribute(a) ?? d;
-            var scale = new Vector2(size.X / F(root, "width", size.X), size.Y / F(root, "height", size.Y));
+            var root = XElement.Load(ContentPipeline.ContentManager.PathOf(name, ".xml"));
+            float F(XElement e, string a) => (float?)e.Attribute(a) ?? 0;
+            var scale = new Vector2(size.X / F(root, "width"), size.Y / F(root, "height"));
             void Read(XElement e, LayoutNode node)
             {
                 node.Id = (string)e.Attribute("id");
@@ -63,7 +60,7 @@ namespace Quasar.GameUtils.MiGUI.Definition
                     {
                         "Image" => new Image { ContentPath = (string)c.Attribute("content") },
                         "AtlasImage" => new AtlasImage(),
-                        "TextArea" => new TextArea { Text = (string)c.Attribute("text") ?? "", Scale = F(c, "scale", 1) },
+                        "TextArea" => new TextArea { Text = (string)c.Attribute("text") },
                         _ => new LayoutNode()
                     };
                     Read(c, child);

@@ -1,7 +1,5 @@
 // Stand-in for the maker's engine (Quasar.*): declarations of the GUI area (layouts, controls, dialogs, template, elements).
-using System;
 using System.Collections;
-using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 
 namespace Quasar.GUI

@@ -41,7 +41,6 @@ namespace Quasar.GameUtils.Template
 
         protected virtual Element DoCreateControl(Control control)
         {
-            if (control is Container container) return new ContainerItem(container);
             if (control is not Group group) return null;
             var item = new RenderItem();
             foreach (var c in group.Controls) item.addChild(CreateGroupControl(c, group));
@@ -60,8 +59,7 @@ namespace Quasar.Meshes
     public partial class BorderedRectangle
     {
         readonly Texture2D texture;
-        public Vector2 Size { get; set; }
-        public BorderedRectangle(Texture2D texture, Vector2 size, int border) { materials.Add(new Material()); this.texture = texture; Size = size; }
+        public BorderedRectangle(Texture2D texture, Vector2 size, int border) { materials.Add(new Material()); this.texture = texture; }
         public BorderedRectangle(Texture2D texture, Vector2 size, float[] borders, float[] textureBorders) : this(texture, size, 0) { }
         public override string Describe() => "texture " + texture?.Name;
     }
