@@ -19,26 +19,6 @@ namespace Tests.Game
         // Title screen, then Start on the main menu.
         static readonly string[] Start = { "wait 1500", "press A", "wait 1500", "press A" };
 
-        /// <summary>A hand-written campaign_data.xml: the castle's best stars per level (locks as the game's rules give), the village open or not.</summary>
-        internal static string SaveXml(int[] castle, bool villageOpen = false)
-        {
-            int sum = castle.Sum();
-            var levels = castle.Select((s, i) => new XElement("Level", new XAttribute("stars", s),
-                new XAttribute("unlocked", i == 0 || castle[i - 1] > 0 && sum >= i + i / 2 ? "true" : "false")));
-            var village = Enumerable.Range(0, 3).Select(i => new XElement("Level", new XAttribute("stars", 0), new XAttribute("unlocked", i == 0 ? "true" : "false")));
-            return new XElement("Unlock", new XElement("Worlds",
-                new XElement("World", new XAttribute("unlocked", "true"), levels),
-                new XElement("World", new XAttribute("unlocked", villageOpen ? "true" : "false"), village))).ToString();
-        }
-
-        static GameRun WithSave(string file, string xml)
-        {
-            var run = new GameRun();
-            Directory.CreateDirectory(run.SaveFolder);
-            File.WriteAllText(Path.Combine(run.SaveFolder, file), xml);
-            return run;
-        }
-
         static GameRun Play(GameRun run, params string[] commands) => run.Play(Start.Concat(commands).ToArray());
 
         [Fact]
@@ -76,7 +56,7 @@ namespace Tests.Game
         [Fact]
         public void LevelSelectShowsStarsAndNeedsMovesAlongThePathRefusesALockedLevelAndShowsTheWorldComic()
         {
-            var run = Play(WithSave("campaign_data.xml", SaveXml(new[] { 1, 1, 1, 0, 0, 0, 0 })),
+            var run = Play(new GameRun().WithSave("campaign_data.xml", GameRun.CampaignSave(new[] { 1, 1, 1, 0, 0, 0, 0 })),
                 "wait 500", "press A", "wait 500", "screen",
                 "press Right", "wait 300", "press Up", "wait 300", "press Right", "wait 300", "press A", "wait 300", "screen",
                 "press A", "wait 300", "press X", "wait 500", "screen", "press A", "wait 2500", "screen", "press B", "wait 500", "screen");
@@ -94,7 +74,7 @@ namespace Tests.Game
         [Fact]
         public void AnUnlockedLevelLoadsAndItsStagePlays()
         {
-            var run = Play(WithSave("campaign_data.xml", SaveXml(new[] { 1, 0, 0, 0, 0, 0, 0 })),
+            var run = Play(new GameRun().WithSave("campaign_data.xml", GameRun.CampaignSave(new[] { 1, 0, 0, 0, 0, 0, 0 })),
                 "wait 500", "press A", "wait 500", "press A", "wait 100", "screen", "stick 1 0 500", "screen");
             var s = run.Screens;
             string Player(string screen) => screen.Split('\n').Single(l => l.StartsWith("PlayerItem"));
@@ -106,8 +86,8 @@ namespace Tests.Game
         [Fact]
         public void ProgressIsReadAtStartAndSavedWithThePreviousFileAsBackup()
         {
-            var handWritten = SaveXml(new[] { 3, 1, 1, 0, 0, 0, 0 });
-            var run = Play(WithSave("campaign_data.xml", handWritten), "wait 500", "press A", "wait 500", "press B", "wait 500", "press B", "wait 500");
+            var handWritten = GameRun.CampaignSave(new[] { 3, 1, 1, 0, 0, 0, 0 });
+            var run = Play(new GameRun().WithSave("campaign_data.xml", handWritten), "wait 500", "press A", "wait 500", "press B", "wait 500", "press B", "wait 500");
             Assert.Equal(handWritten, File.ReadAllText(Path.Combine(run.SaveFolder, "campaign_backup.xml")));
             var saved = XElement.Load(Path.Combine(run.SaveFolder, "campaign_data.xml"));
             Assert.NotNull(saved.Attribute("save_date"));
@@ -118,15 +98,14 @@ namespace Tests.Game
         [Fact]
         public void ABrokenSaveIsReplacedByTheBackup()
         {
-            var run = WithSave("campaign_backup.xml", SaveXml(new[] { 2, 0, 0, 0, 0, 0, 0 }));
-            File.WriteAllText(Path.Combine(run.SaveFolder, "campaign_data.xml"), "<Unlock><Worlds>");
+            var run = new GameRun().WithSave("campaign_backup.xml", GameRun.CampaignSave(new[] { 2, 0, 0, 0, 0, 0, 0 })).WithSave("campaign_data.xml", "<Unlock><Worlds>");
             Assert.Contains("text \"2/21\"", Play(run, "wait 500", "press A", "wait 500", "screen").Screens[0]);
         }
 
         [Fact]
         public void TheTrialShowsOnlyTheFirstWorldAndEndsAfterTheSixthLevel()
         {
-            var run = Play(WithSave("campaign_data.xml", SaveXml(new[] { 2, 2, 2, 2, 2, 2, 1 }, villageOpen: true)),
+            var run = Play(new GameRun().WithSave("campaign_data.xml", GameRun.CampaignSave(new[] { 2, 2, 2, 2, 2, 2, 1 }, new int[3])),
                 "wait 500", "screen", "press A", "wait 500",
                 "press Right", "wait 300", "press Up", "wait 300", "press Right", "wait 300", "press Right", "wait 300", "press Up", "wait 300", "press Right", "wait 300",
                 "press A", "wait 300", "screen", "press A", "wait 300", "screen", "press A", "wait 300", "press B", "wait 300", "screen");

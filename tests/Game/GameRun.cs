@@ -3,6 +3,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 
 namespace Tests.Game
 {
@@ -11,6 +13,24 @@ namespace Tests.Game
         public readonly string Home = Directory.CreateTempSubdirectory("chibi").FullName;
 
         public string SaveFolder => Path.Combine(Home, ".local", "share", "ChibiDraculaSave");
+
+        /// <summary>Puts a file in the save folder before the run, as earlier play would have left it.</summary>
+        public GameRun WithSave(string file, string contents)
+        {
+            Directory.CreateDirectory(SaveFolder);
+            File.WriteAllText(Path.Combine(SaveFolder, file), contents);
+            return this;
+        }
+
+        /// <summary>A hand-written campaign_data.xml: the best stars per level of the castle and, when given, of the
+        /// village (then open); a level is open when the one before has stars and the world's stars reach its need.</summary>
+        public static string CampaignSave(int[] castle, int[] village = null)
+        {
+            XElement World(int[] stars, bool open) => new XElement("World", new XAttribute("unlocked", open ? "true" : "false"),
+                stars.Select((n, i) => new XElement("Level", new XAttribute("stars", n),
+                    new XAttribute("unlocked", i == 0 || stars[i - 1] > 0 && stars.Sum() >= i + i / 2 ? "true" : "false"))));
+            return new XElement("Unlock", new XElement("Worlds", World(castle, true), World(village ?? new int[3], village != null))).ToString();
+        }
 
         public string Output { get; private set; }
         public string Errors { get; private set; }

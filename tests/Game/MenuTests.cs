@@ -21,9 +21,7 @@ namespace Tests.Game
         public void StartOpensTheIntroComicOnAFirstPlayAndWorldSelectOnceMedalsExist()
         {
             Assert.Contains("ComicSection", Play(new GameRun(), "press A", "wait 500", "screen").Screens[0]);
-            var run = new GameRun();
-            Directory.CreateDirectory(run.SaveFolder);
-            File.WriteAllText(Path.Combine(run.SaveFolder, "campaign_data.xml"), CampaignTests.SaveXml(new[] { 1, 0, 0, 0, 0, 0, 0 }));
+            var run = new GameRun().WithSave("campaign_data.xml", GameRun.CampaignSave(new[] { 1, 0, 0, 0, 0, 0, 0 }));
             Assert.Contains("WorldSelectSection", Play(run, "press A", "wait 500", "screen").Screens[0]);
         }
 

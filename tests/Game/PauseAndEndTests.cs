@@ -87,12 +87,10 @@ namespace Tests.Game
         readonly string folder = Directory.CreateTempSubdirectory("pause-rules").FullName;
         bool Paid;
 
-        /// <summary>campaign_data.xml with these best stars in the castle (then the village), each level open when the one before has stars.</summary>
+        /// <summary>campaign_data.xml with these best stars in the castle (then the village).</summary>
         string Saved(int[] castle, int[] village = null)
         {
-            string World(int[] stars, bool open) => $"<World unlocked=\"{(open ? "true" : "false")}\">" +
-                string.Concat(stars.Select((n, i) => $"<Level stars=\"{n}\" unlocked=\"{(i == 0 || stars[i - 1] > 0 ? "true" : "false")}\" />")) + "</World>";
-            var xml = "<Unlock><Worlds>" + World(castle, true) + World(village ?? new int[3], village != null) + "</Worlds></Unlock>";
+            var xml = GameRun.CampaignSave(castle, village);
             File.WriteAllText(SaveFile("campaign_data.xml"), xml);
             return xml;
         }

@@ -15,11 +15,7 @@ namespace Tests.Game
         /// <summary>Level <paramref name="level"/> of the castle, the ones before it completed with three stars.</summary>
         static GameRun Play(int level, params string[] commands)
         {
-            var run = new GameRun();
-            Directory.CreateDirectory(run.SaveFolder);
-            var levels = Enumerable.Range(0, 7).Select(i => $"<Level stars=\"{(i < level - 1 ? 3 : 0)}\" unlocked=\"{(i < level ? "true" : "false")}\" />");
-            File.WriteAllText(Path.Combine(run.SaveFolder, "campaign_data.xml"),
-                $"<Unlock><Worlds><World unlocked=\"true\">{string.Concat(levels)}</World><World unlocked=\"false\" /></Worlds></Unlock>");
+            var run = new GameRun().WithSave("campaign_data.xml", GameRun.CampaignSave(Enumerable.Range(0, 7).Select(i => i < level - 1 ? 3 : 0).ToArray()));
             var path = new[] { "Right", "Up", "Right", "Right", "Up", "Right" }.Take(level - 1).SelectMany(d => new[] { "press " + d, "wait 300" });
             return run.Play(new[] { "wait 1500", "press A", "wait 1500", "press A", "wait 500", "press A", "wait 500" }
                 .Concat(path).Concat(new[] { "press A", "wait 500" }).Concat(commands).ToArray());
