@@ -1,6 +1,5 @@
 // Stand-in for the maker's engine (Quasar.*): volumes, sound effects and sound managers (they play nothing; they keep volumes and state).
 using System;
-using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Quasar.Audios;
@@ -19,12 +18,7 @@ namespace Quasar.Audios
     public static class SoundEffectManager
     {
         /// <summary>Blank SoundEffect placeholders, made without an audio device.</summary>
-        public static Placeholders<SoundEffect> SoundEffects { get; } = new Placeholders<SoundEffect>(n =>
-        {
-            var s = (SoundEffect)RuntimeHelpers.GetUninitializedObject(typeof(SoundEffect));
-            GC.SuppressFinalize(s);
-            return s;
-        });
+        public static Placeholders<SoundEffect> SoundEffects { get; } = new Placeholders<SoundEffect>(n => Placeholders<SoundEffect>.Blank());
     }
 
     public partial class SimpleAudio : IDisposable

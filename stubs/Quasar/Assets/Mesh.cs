@@ -1,6 +1,7 @@
 // Stand-in for the maker's engine (Quasar.*): the mesh base, materials, shaders and the vertex-buffer meshes (they draw nothing).
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Quasar.Global;
@@ -15,6 +16,14 @@ namespace Quasar
         readonly Func<string, T> make;
         public Placeholders(Func<string, T> make) { this.make = make; }
         public T this[string name] => items.TryGetValue(name, out var v) ? v : items[name] = make(name);
+
+        /// <summary>A blank T made without a graphics or audio device: it owns no device resource, so it has no finalizer to run.</summary>
+        public static T Blank()
+        {
+            var o = (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
+            GC.SuppressFinalize(o);
+            return o;
+        }
     }
 
     public class Material

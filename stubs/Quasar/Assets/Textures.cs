@@ -1,7 +1,5 @@
 // Stand-in for the maker's engine (Quasar.*): textures and atlases, blank placeholders for any name (no graphics device).
-using System;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -14,8 +12,7 @@ namespace Quasar.Textures
         /// <summary>A 64x64 Texture2D made without a graphics device; it owns no device resource.</summary>
         public static Texture2D Placeholder(string name)
         {
-            var t = (Texture2D)RuntimeHelpers.GetUninitializedObject(typeof(Texture2D));
-            GC.SuppressFinalize(t);
+            var t = Placeholders<Texture2D>.Blank();
             foreach (var f in new[] { "width", "height" })
                 typeof(Texture2D).GetField(f, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(t, 64);
             t.Name = name;

@@ -14,8 +14,8 @@ namespace Quasar.Global
         public List<Behavior> Behaviors = new List<Behavior>();
         public bool Visible = true, Enabled = true;
 
-        public void addChild(Element child) { child.Parent = this; child.Transform.Parent = Transform; Children.Add(child); }
-        public void insertChild(int index, Element child) { addChild(child); Children.Remove(child); Children.Insert(index, child); }
+        public void addChild(Element child) => insertChild(Children.Count, child);
+        public void insertChild(int index, Element child) { child.Parent = this; child.Transform.Parent = Transform; Children.Insert(index, child); }
         public void addBehavior(Behavior behavior) => Behaviors.Add(behavior);
 
         public virtual void Update()

@@ -62,9 +62,9 @@ namespace Quasar.Global
             Direction.Right => 0f, Direction.Up => MathHelper.PiOver2, Direction.Left => MathHelper.Pi, _ => -MathHelper.PiOver2
         };
 
-        public static Vector2 ToVector2(Vector3 v) => new Vector2(v.X, v.Y);
-        public static Vector2 _XY(Vector3 v) => new Vector2(v.X, v.Y);
-        public static Vector3 ToVector3(Vector2 v) => new Vector3(v, 0f);
+        public static Vector2 ToVector2(Vector3 v) => v.ToVector2();
+        public static Vector2 _XY(Vector3 v) => v.ToVector2();
+        public static Vector3 ToVector3(Vector2 v) => v.ToVector3();
         public static Vector3 RGBToVector(int r, int g, int b) => new Vector3(r, g, b) / 255f;
         public static Vector3 HSVtoRGB(Vector3 hsv)
         {
