@@ -52,8 +52,9 @@ namespace Quasar.GameUtils.Farseer
                     }
                 }
 
-            }catch(Exception)
+            }catch(Exception e)
             {
+                throw new InvalidOperationException("Physics scene " + filename + " could not be loaded", e);
             }
 
             return retVal;

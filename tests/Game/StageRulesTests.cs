@@ -4,15 +4,19 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using ChibiDracula.Logic.Mode.Campaign;
+using ChibiDracula.Logic.Path;
 using ChibiDracula.Logic.Stage;
 using ChibiDracula.Logic.Stage.Behaviors;
 using ChibiDracula.Logic.Stage.Entities;
 using ChibiDracula.Logic.Stage.Entities.NPCs;
+using ChibiDracula.Meshes;
 using Microsoft.Xna.Framework;
 using Quasar.GameUtils.Logic.Mode;
 using Quasar.GameUtils.Storage;
 using Quasar.Global;
+using Quasar.Global.Vertex;
 using Xunit;
 using Level = ChibiDracula.Logic.Stage.Stage;
 
@@ -97,7 +101,7 @@ namespace Tests.Game
             var stage = Load(1, 2);
             var guard = One<PatrolEnemy>(stage);
             guard.State = NPCState.ChaseTired;
-            stage.Player.Position = guard.Position;
+            stage.Player.Position = guard.Position + new Vector2(50, 0); // the circles overlap: radii 32 and 22.4
             guard.Update();
             Assert.True(stage.Player.IsAlive);
             guard.State = NPCState.Patrolling;
@@ -177,10 +181,12 @@ namespace Tests.Game
             door.Interact();
             Assert.Equal(DoorState.Open, door.State);
             Assert.False(door.IsEnabled);
+            Assert.True(stage.Paths.TileValidAndEmpty(stage.WorldPosToCell(door.Position), SearchParameters.Walkable));
 
             stage = Load(1, 3);
             var locked = One<Door>(stage);
             Assert.False(locked.IsAvailable);
+            Assert.False(stage.Paths.TileValidAndEmpty(stage.WorldPosToCell(locked.Position), SearchParameters.Walkable)); // guards go round it
             locked.Interact();
             Assert.Equal(DoorState.Locked, locked.State);
             Assert.True(stage.Player.Pick(One<PickableEntity>(stage, p => p.Type == PickableType.Key)));
@@ -289,6 +295,40 @@ namespace Tests.Game
             stage.Player.Hide(One<ExitHideout>(stage)); // a hidden player is not stunned
             stage.Player.Stun();
             Assert.False(stage.Player.IsStunned);
+        }
+
+        /// <summary>A mesh's vertex or index buffer, which it keeps to itself.</summary>
+        static T[] Buffer<T>(object mesh, string name) =>
+            (T[])mesh.GetType().BaseType.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mesh);
+
+        [Fact]
+        public void AViewConeSpansJustItsAngleAndItsShadowsFollowTheEdges()
+        {
+            var cone = new LightMesh(12) { Angle = MathHelper.PiOver2 };
+            cone.Render(new Transform());
+            var at = Buffer<VertexPositionColorUV>(cone, "verticesBuffer").Select(v => Math.Atan2(v.Position.Y, v.Position.X)).ToArray();
+            var triangles = Buffer<short>(cone, "indicesBuffer").Chunk(3).Take(cone.PrimitiveCount).ToList();
+            Assert.All(triangles, t => Assert.InRange(t.Where(i => i > 0).Max(i => at[i]) - t.Where(i => i > 0).Min(i => at[i]), 0, MathHelper.PiOver2 / 12 + 0.001));
+            Assert.Equal(MathHelper.PiOver4, triangles.SelectMany(t => t).Where(i => i > 0).Max(i => at[i]), 3);
+
+            var shadow = new ShadowMesh();
+            void Box(float x) // as StageScene adds a wall's edges
+            {
+                shadow.AddEdge(new Vector2(x, 10), new Vector2(x, -10));
+                shadow.AddEdge(new Vector2(x, -10), new Vector2(x + 10, -10));
+                shadow.AddEdge(new Vector2(x + 10, -10), new Vector2(x + 10, 10));
+                shadow.AddEdge(new Vector2(x + 10, 10), new Vector2(x, 10));
+            }
+            Box(20);
+            shadow.Render(new Transform());
+            Assert.True(shadow.PrimitiveCount > 0);
+            shadow.ClearEdges();
+            Box(-30); // as many edges, elsewhere
+            shadow.Render(new Transform());
+            Assert.All(Buffer<VertexPositionColor>(shadow, "verticesBuffer").Take(shadow.PrimitiveCount * 2), v => Assert.True(v.Position.X < 0));
+            shadow.ClearEdges();
+            shadow.Render(new Transform());
+            Assert.Equal(0, shadow.PrimitiveCount);
         }
 
         [Fact]

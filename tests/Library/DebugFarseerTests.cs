@@ -38,7 +38,7 @@ namespace Tests.Library
 
             var lines = Lines(Draw(debug));
 
-            Assert.Equal((4 + 16 + 1 + 3) * 2, lines.Length);
+            Assert.Equal((4 + 16 + 1 + 2) * 2, lines.Length); // the open chain: two lines, not closed
             Assert.All(lines.Take(40), v => Assert.InRange(v.Position.X, 8.99f, 11.01f));
             Assert.Equal(new Vector3(1, 1, 0), lines[41].Position);
             Assert.NotEqual(lines[0].Color, lines[40].Color);

@@ -46,6 +46,12 @@ namespace Tests.Library
         }
 
         [Fact]
+        public void AMissingSceneIsAnError()
+        {
+            Assert.Throws<System.InvalidOperationException>(() => PhysicsSceneLoader.LoadPhysicsScene("Missing", new World(Vector2.Zero)));
+        }
+
+        [Fact]
         public void SplitsPolygonIntoConvexParts()
         {
             var parts = Shapes("rock").Cast<PolygonShape>().Select(p => p.Vertices).ToList();

@@ -143,11 +143,11 @@ namespace Quasar.GameUtils.Farseer.Items
                             if (chain.Vertices.Count <= 1)
                                 continue;
 
-                            for (int i = 0; i < chain.Vertices.Count; i++) {
+                            for (int i = 0; i < chain.Vertices.Count - 1; i++) {
                                 Vector2 tmp = chain.Vertices[i];
                                 Vector2 v1 = MathUtils.Mul(ref xf, ref tmp);
 
-                                tmp = chain.Vertices[(i + 1) % chain.Vertices.Count];
+                                tmp = chain.Vertices[i + 1];
                                 Vector2 v2 = MathUtils.Mul(ref xf, ref tmp);
 
                                 Vector4 c = new Vector4(GameMath.HSVtoRGB(new Vector3((float)bodyIndex / bodyCount, fixture.Body.Enabled ? 1f : 0.5f, fixture.Body.Enabled ? 1f : 0.5f)), fixture.Body.Enabled ? 1f : 0.5f);

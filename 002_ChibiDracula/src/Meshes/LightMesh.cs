@@ -99,7 +99,7 @@ namespace ChibiDracula.Meshes {
 			Diffuse = new Vector3(1,1,0.5f);
 			Alpha = 0.25f;
 			PrimitiveCount = 0;
-			initMesh(segments * 2 + 1,9 * segments);
+			initMesh(segments * 2 + 3,9 * segments);
 			initBuffer();
 		}
 		#endregion
@@ -117,7 +117,7 @@ namespace ChibiDracula.Meshes {
 				vtx[0].Color = Color.White;
 				vtx[0].Position = Vector3.Zero;
 				vtx[0].UV = new Vector2(0.5f,1);
-				for(int i = 0;i < segments;i++) {
+				for(int i = 0;i <= segments;i++) {
 					int backIndex = 1 + i * 2;
 					int frontIndex = backIndex + 1;
 					vtx[backIndex].Color = Color.White;
@@ -140,9 +140,6 @@ namespace ChibiDracula.Meshes {
 					int start = i * 9;
 					int backIndex = i * 2 + 1;
 					int frontIndex = backIndex + 2;
-					if(i == segments - 1) {
-						frontIndex = 1;
-					}
 					buffer[start] = 0;
 					buffer[start + 2] = (short)backIndex;
 					buffer[start + 1] = (short)frontIndex;

@@ -65,7 +65,7 @@ namespace ChibiDracula.Meshes
 
         public override void Render(Transform motion)
         {
-            if (edgeList.Count > 0)
+            if (edgeList.Count > 0 || lastEdgeCount > 0)
             {
                 LightPosition = GameMath._XY(motion.WorldTranslation);
 
@@ -163,6 +163,7 @@ namespace ChibiDracula.Meshes
         public void ClearEdges()
         {
             edgeList.Clear();
+            dirtyShadows = true;
         }
 
         public void AddEdge(Vector2 pointA, Vector2 pointB)

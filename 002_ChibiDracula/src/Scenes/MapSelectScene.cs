@@ -228,7 +228,7 @@ namespace ChibiDracula.Scenes
                         levels[i].Position + layout.position);
 
                     int level = i;
-                    pick.OnPick += (pos) => ItemPicked(level);
+                    pick.OnPick += (pos) => _ItemPicked(level);
                     pickingItems.Add(pick);
                 }
             }
@@ -301,7 +301,7 @@ namespace ChibiDracula.Scenes
                     if (XDocHelper.HasAttribute(e, "prev2"))
                     {
                         data.PrevDirection2 = XDocHelper.ParseDirectionAttribute(e, "prev2") ??
-                                              data.NextDirection;
+                                              data.PrevDirection;
                     }
 
                     levels.Add(data);

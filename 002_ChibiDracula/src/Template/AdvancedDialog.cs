@@ -75,6 +75,7 @@ namespace ChibiDracula.Template
 		{
 		    this.options = options;
 		    this.handler = handler;
+		    this.activeTime = DefaultTimer.TotalTime + delay;
 
 		    iLayout = Quasar.GameUtils.MiGUI.Definition.Layout.Load("GuiLayouts/Dialog", Engine.GUISize);
 

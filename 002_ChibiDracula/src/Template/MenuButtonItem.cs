@@ -19,6 +19,7 @@ namespace ChibiDracula.Template
 		{
 			this.bRectangle = new Sized2DRectangleMesh(button.Size, new Vector3(0.2f));
 			this.bRectangle.Alpha = 0.5f;
+			this.addMesh(this.bRectangle);
 
 			this.text = new TextBoxMesh(GameTemplate.StandardFont,
 				new TextBoxDrawProperties(button.Size, 1.0f, HorizontalAlignment.Center, VerticalAlignment.Center),

@@ -25,12 +25,10 @@ namespace ChibiDracula.Logic.Stage
 
         public bool IsCollidingWith(CharacterEntity other, float outerRadius)
         {
-            // The threshold is the sum of the squared radii, not the square of their sum. Two
-            // radius-16 characters collide within about 22.6 units (the square root of 512), not
-            // 32.
-            float totalSquared = Radius * Radius +
-                                 other.Radius * other.Radius +
-                                 outerRadius * outerRadius;
+            // The threshold is the square of the summed radii: two radius-16 characters collide
+            // within 32 units.
+            float totalSquared = (Radius + other.Radius + outerRadius) *
+                                 (Radius + other.Radius + outerRadius);
 
             Vector2 diff = other.Position - Position;
 

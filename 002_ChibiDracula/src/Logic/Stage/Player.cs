@@ -45,8 +45,8 @@ namespace ChibiDracula.Logic.Stage {
 		int keys;
 		int coins;
 		/// <summary>
-		/// The pickable that supplied the current power-up. UsePowerUp re-enables it 10000 ms
-		/// later.
+		/// The pickable that supplied the current power-up. UsePowerUp, or picking another power-up,
+		/// re-enables it 10000 ms later.
 		/// </summary>
 		PickableEntity lastPowerUp;
 		PlayerState state;
@@ -89,6 +89,7 @@ namespace ChibiDracula.Logic.Stage {
 		public bool Pick(PickableEntity pickable) {
 			switch (pickable.Type) {
 				case PickableType.Power:
+					if (currentPowerUp != PowerUp.None && lastPowerUp != null) lastPowerUp.EnableIn(10000);
 					lastPowerUp = pickable;
 					PowerUp = pickable.PowerUp;
 					return true;

@@ -178,11 +178,11 @@ namespace ChibiDracula.Template.Controls
 
         public override void Update()
         {
-            if (InputManager.MenuInteract())
+            if (back.Enabled && InputManager.MenuInteract())
                 Next();
-            if (InputManager.MenuSecondary())
+            if (back.Enabled && InputManager.MenuSecondary())
                 Retry();
-            if (InputManager.MenuCancel())
+            if (back.Enabled && InputManager.MenuCancel())
                 Back();
             base.Update();
         }

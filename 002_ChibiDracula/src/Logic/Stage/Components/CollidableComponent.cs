@@ -115,7 +115,7 @@ namespace ChibiDracula.Logic.Stage.Components
         {
             var uLeft = stage.WorldPosToCell(position - size * 0.5f + stage.Level.TileSize * 0.5f);
             var rLeft = uLeft + stage.WorldPosToCell(size + stage.Level.TileSize * 0.5f);
-            stage.Paths.UpdatePaths(uLeft, rLeft, Enabled ? CellType.Walkable : CellType.Blocked);
+            stage.Paths.UpdatePaths(uLeft, rLeft, Enabled ? CellType.Blocked : CellType.Walkable);
         }
     }
 }
