@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using ChibiDracula.Logic.Mode.Campaign;
 using ChibiDracula.Logic.Path;
 using ChibiDracula.Logic.Stage;
@@ -18,6 +17,7 @@ using Quasar.GameUtils.Storage;
 using Quasar.Global;
 using Quasar.Global.Vertex;
 using Xunit;
+using static Tests.MeshBuffers;
 using Level = ChibiDracula.Logic.Stage.Stage;
 
 namespace Tests.Game
@@ -296,10 +296,6 @@ namespace Tests.Game
             stage.Player.Stun();
             Assert.False(stage.Player.IsStunned);
         }
-
-        /// <summary>A mesh's vertex or index buffer, which it keeps to itself.</summary>
-        static T[] Buffer<T>(object mesh, string name) =>
-            (T[])mesh.GetType().BaseType.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mesh);
 
         [Fact]
         public void AViewConeSpansJustItsAngleAndItsShadowsFollowTheEdges()

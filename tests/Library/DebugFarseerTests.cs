@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using FarseerPhysics.Common;
 using FarseerPhysics.Dynamics;
@@ -21,8 +20,7 @@ namespace Tests.Library
 
         // The lines' vertices, which the mesh keeps to itself.
         static VertexPositionColor[] Lines(Mesh mesh) =>
-            ((VertexPositionColor[])mesh.GetType().BaseType.GetField("verticesBuffer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mesh))
-                .Take(mesh.PrimitiveCount * 2).ToArray();
+            MeshBuffers.Buffer<VertexPositionColor>(mesh, "verticesBuffer").Take(mesh.PrimitiveCount * 2).ToArray();
 
         [Fact]
         public void DrawsEveryFixtureAsLinesColouredPerBody()

@@ -27,8 +27,8 @@ namespace ChibiDracula.Logic.Stage
         {
             // The threshold is the square of the summed radii: two radius-16 characters collide
             // within 32 units.
-            float totalSquared = (Radius + other.Radius + outerRadius) *
-                                 (Radius + other.Radius + outerRadius);
+            float total = Radius + other.Radius + outerRadius;
+            float totalSquared = total * total;
 
             Vector2 diff = other.Position - Position;
 
