@@ -70,7 +70,7 @@ namespace ChibiDracula
 				case 2:
 				case BaseGame.GameSectionCampaign:
 				case BaseGame.GameSectionLoading:
-				case 24:
+				case ExtendedGameState.Comic:
 					return false;
                 default:
                     return true;
@@ -81,7 +81,7 @@ namespace ChibiDracula
 		{
 			switch (sectionId)
 			{
-				case 3:
+				case GameSectionLogo:
 					return new LogoSection();
 				case StartSection:
 					return new MainMenuSection();

@@ -13,7 +13,7 @@ namespace ChibiDracula.Sections
         private int comicId;
         private Action comicEndedAction;
 
-        public ComicSection(int comicId, Action comicEndedAction) : base(24)
+        public ComicSection(int comicId, Action comicEndedAction) : base(ExtendedGameState.Comic)
         {
             this.comicEndedAction = comicEndedAction;
             this.comicId = comicId;

@@ -27,7 +27,7 @@ namespace ChibiDracula.Sections
         /// Inits the extras section.
         /// </summary>
         public ExtrasSection() : 
-            base(15, 
+            base(BaseGame.GameSectionExtras, 
                  new Layout("",
                  LanguageManager.Texts["EXTRAS_TITLE"], 
                  ExtendedGameTemplate.Template))
@@ -41,7 +41,7 @@ namespace ChibiDracula.Sections
             Layout.AddButton(group, "Settings", "SETTINGS_CAPS".Translate(),
                              (Button b, PlayerIndex p) =>
                              {
-                                 BaseGame.Instance.NextGameSectionId = 14;
+                                 BaseGame.Instance.NextGameSectionId = BaseGame.GameSectionSettings;
                              });
             Layout.AddButton(group, "Credits",
                                  "CREDITS_CAPS".Translate(), 

@@ -41,7 +41,7 @@ namespace ChibiDracula.Sections
         #region Constructor
 
         public LogoSection()
-            : base(3, new Layout("Logo", "", ExtendedGameTemplate.Template))
+            : base(BaseGame.GameSectionLogo, new Layout("Logo", "", ExtendedGameTemplate.Template))
         {
             GameManager.Clear();
             InputManager.ClearIndices();

@@ -24,7 +24,7 @@ internal class MainMenuSection : GUISection
 		private MainMenuControl mainMenuControl;
 
 		public MainMenuSection()
-			: base(0, new Layout("MainMenu", "", ExtendedGameTemplate.Template))
+			: base(BaseGame.GameSectionMainMenu, new Layout("MainMenu", "", ExtendedGameTemplate.Template))
 		{
 			InputManager.ClearIndices();
 			InputManager.ClearForcedPlayerIndex();

@@ -298,7 +298,7 @@ namespace ChibiDracula.Logic.Stage {
 		}
 
 		public override int GetUpdatePriority() {
-			return 100;
+			return (int)UpdatePriority.Player;
 		}
 
 		public override void Update() {

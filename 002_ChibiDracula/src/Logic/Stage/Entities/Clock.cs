@@ -37,7 +37,7 @@ namespace ChibiDracula.Logic.Stage.Entities {
 		}
 
 		public override int GetUpdatePriority() {
-			return 250;
+			return (int)UpdatePriority.Obstacle;
 		}
 	}
 }

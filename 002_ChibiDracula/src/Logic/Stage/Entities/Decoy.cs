@@ -72,7 +72,7 @@ namespace ChibiDracula.Logic.Stage.Entities
         //IComparable<Entity> Overrides
         public override int GetUpdatePriority()
         {
-            return 250;
+            return (int)UpdatePriority.Obstacle;
         }
     }
 }

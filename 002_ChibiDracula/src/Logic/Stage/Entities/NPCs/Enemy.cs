@@ -68,7 +68,7 @@ namespace ChibiDracula.Logic.Stage.Entities.NPCs
 
         public override int GetUpdatePriority()
         {
-            return 200;
+            return (int)UpdatePriority.Enemy;
         }
     }
 }

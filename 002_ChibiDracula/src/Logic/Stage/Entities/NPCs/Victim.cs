@@ -76,7 +76,7 @@ namespace ChibiDracula.Logic.Stage.Entities.NPCs
         }
         public override int GetUpdatePriority()
         {
-            return 300;
+            return (int)UpdatePriority.Victim;
         }
 
         public bool IsAvailable
