@@ -23,8 +23,8 @@ namespace ChibiDracula.Logic
         public const int GuardTiredTime = 3000;
         public const int GuardWaitAfterChase = 4000;
         public const int GuardStunTime = 7000;
-        public const float GuardFOV = 2.0943952f;
-        public const float RangedGuardFOV = 1.5707964f;
+        public const float GuardFOV = MathHelper.TwoPi / 3;
+        public const float RangedGuardFOV = MathHelper.PiOver2;
 
         public const int SnoreTime = 3500;
         public const int HideoutWaitTime = 500;

@@ -1,3 +1,4 @@
+using ChibiDracula.Logic;
 using ChibiDracula.Logic.Stage;
 using Microsoft.Xna.Framework;
 using Quasar.Elements.Cameras;
@@ -19,8 +20,7 @@ namespace ChibiDracula.Items.Game
 
 			this.SetScreenSize(Engine.GUISize, 1.0f, 10000.0f);
 			this.MinBound = Vector2.Zero;
-			Vector2 max = new Vector2(stage.Level.Size.X, stage.Level.Size.Y);
-			this.MaxBound = max;
+			this.MaxBound = new Vector2(stage.Level.Size.X, stage.Level.Size.Y);
 			
 			this.zoomValue = 1.2f;
 			this.Zoom = new Vector2(this.zoomValue);
@@ -32,7 +32,7 @@ namespace ChibiDracula.Items.Game
 		protected override void DoUpdate()
 		{
 			Vector2 speed = this.player.Speed;
-			this.speedDistance = GameMath.Damping(this.speedDistance, GameMath.InterpolateClamp(2.0f, 0.5f, speed.Length() / 200f), 0.98f);
+			this.speedDistance = GameMath.Damping(this.speedDistance, GameMath.InterpolateClamp(2.0f, 0.5f, speed.Length() / GameGlobals.PlayerSpeed), 0.98f);
 
 			speed = GameMath.VectorFromAngle(this.player.Orientation, this.stage.Level.TileSize.X * this.speedDistance);
 			speed.Y = speed.Y / Engine.AspectRatio;

@@ -218,8 +218,8 @@ namespace ChibiDracula.Items.Game
                 }
                 else
                 {
-                    var theat = player.Stage.Threat;
-                    if (theat == Logic.Stage.ThreatState.LineOfSight)
+                    var threat = player.Stage.Threat;
+                    if (threat == Logic.Stage.ThreatState.LineOfSight)
                     {
                         current = "RUN";
                     }

@@ -88,9 +88,9 @@ namespace ChibiDracula.Items.Game
             if (npc.IsSleeping)
             {
                 targetAlpha = 1;
-                float scale = 1 + ((float)Math.Sin(npc.Stage.Timer.TotalTimeSeconds * 2) * .1f);
-                float scale2 = 1 + ((float)Math.Cos(npc.Stage.Timer.TotalTimeSeconds * 2.13f) * .1f);
-                this.Transform.Scale = new Vector3(scale, scale2, 1);
+                float scaleX = 1 + ((float)Math.Sin(npc.Stage.Timer.TotalTimeSeconds * 2) * .1f);
+                float scaleY = 1 + ((float)Math.Cos(npc.Stage.Timer.TotalTimeSeconds * 2.13f) * .1f);
+                this.Transform.Scale = new Vector3(scaleX, scaleY, 1);
             }
 
             this.Alpha = GameMath.Interpolate(this.Alpha, targetAlpha, 0.4f);

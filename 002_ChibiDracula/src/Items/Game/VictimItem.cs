@@ -66,7 +66,7 @@ namespace ChibiDracula.Items.Game
 
             // The first snore is delayed by a random 0 to 3499 ms, so first snores are spread out
             // across sleeping victims.
-            waitTime = victim.Stage.Timer.TotalTime + GameMath.Random.Next(3500);
+            waitTime = victim.Stage.Timer.TotalTime + GameMath.Random.Next(GameGlobals.SnoreTime);
         }
 
         void victim_OnMakeNoise(Entity obj)
@@ -125,7 +125,7 @@ namespace ChibiDracula.Items.Game
                 {
                     // waitTime is reset after each snore, so snores repeat every 3500 ms or
                     // slightly more, depending on frame timing.
-                    if (victim.Stage.Timer.TimeSince(waitTime) > 3500)
+                    if (victim.Stage.Timer.TimeSince(waitTime) > GameGlobals.SnoreTime)
                     {
                         waitTime = victim.Stage.Timer.TotalTime;
                         PlaySound("NPC/Snore");

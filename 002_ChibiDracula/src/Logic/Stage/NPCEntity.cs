@@ -70,7 +70,7 @@ namespace ChibiDracula.Logic.Stage
 			: base(stage, startPosition, radius)
 		{
 			Id = "Male";
-			VisualRadius = 4;
+			VisualRadius = GameGlobals.GuardVisualAwareRadius;
 			// The start position goes through cell lookup and back, so the NPC starts at its
 			// cell's world position rather than at the raw point.
 			SetPosition(stage.CellToWorldPos(stage.WorldPosToCell(startPosition)));

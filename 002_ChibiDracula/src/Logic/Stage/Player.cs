@@ -58,8 +58,8 @@ namespace ChibiDracula.Logic.Stage {
 		/// For example, if Charm was activated at 10000 and the time is now 13000, this gives 8000
 		/// - 3000 = 5000. The far-past start value set in the constructor clamps to 0.
 		/// </summary>
-		public int CharmTimeLeft { get { return GameMath.Clamp(0, 8000, (int)(8000 - Stage.Timer.TimeSince(charmTime))); } }
-		public int CloakTimeLeft { get { return GameMath.Clamp(0, 6000, (int)(6000 - Stage.Timer.TimeSince(cloakTime))); } }
+		public int CharmTimeLeft { get { return GameMath.Clamp(0, GameGlobals.PlayerPowerCharmTime, (int)(GameGlobals.PlayerPowerCharmTime - Stage.Timer.TimeSince(charmTime))); } }
+		public int CloakTimeLeft { get { return GameMath.Clamp(0, GameGlobals.PlayerPowerCloakTime, (int)(GameGlobals.PlayerPowerCloakTime - Stage.Timer.TimeSince(cloakTime))); } }
 		public PowerUp PowerUp {
 			get { return currentPowerUp; }
 			// The pick event is raised on every assignment, even when the value does not change.
@@ -89,7 +89,7 @@ namespace ChibiDracula.Logic.Stage {
 		public bool Pick(PickableEntity pickable) {
 			switch (pickable.Type) {
 				case PickableType.Power:
-					if (currentPowerUp != PowerUp.None && lastPowerUp != null) lastPowerUp.EnableIn(10000);
+					if (currentPowerUp != PowerUp.None && lastPowerUp != null) lastPowerUp.EnableIn(GameGlobals.PowerUpRecoverTime);
 					lastPowerUp = pickable;
 					PowerUp = pickable.PowerUp;
 					return true;
@@ -130,7 +130,7 @@ namespace ChibiDracula.Logic.Stage {
 		/// <summary>
 		/// A stun lasts 1500 ms. While it lasts, Update halves the walking speed.
 		/// </summary>
-		public int StunTimeLeft { get { return GameMath.Clamp(0, 1500, (int)(1500 - Stage.Timer.TimeSince(this.stunTime))); } }
+		public int StunTimeLeft { get { return GameMath.Clamp(0, GameGlobals.PlayerStunTime, (int)(GameGlobals.PlayerStunTime - Stage.Timer.TimeSince(this.stunTime))); } }
 		public bool IsStunned { get { return StunTimeLeft > 0; } }
 
 		public Camera GameCamera { get { return gameCamera; } set { gameCamera = value; } }
@@ -176,7 +176,7 @@ namespace ChibiDracula.Logic.Stage {
 		public void Interact(Interactable interactable) {
 			if (State == PlayerState.Hidden) {
 				if (interactable != hideout) return;
-				if (Stage.Timer.TimeSince(lastInteractionTime) < 500) return;
+				if (Stage.Timer.TimeSince(lastInteractionTime) < GameGlobals.HideoutWaitTime) return;
 			}
 
 			if (interactable != null && interactable.IsAvailable) {
@@ -233,7 +233,7 @@ namespace ChibiDracula.Logic.Stage {
 				}
 				if (OnPowerUpActivate != null) OnPowerUpActivate(this);
 				currentPowerUp = PowerUp.None;
-				if (lastPowerUp != null) lastPowerUp.EnableIn(10000);
+				if (lastPowerUp != null) lastPowerUp.EnableIn(GameGlobals.PowerUpRecoverTime);
 			}
 		}
 
@@ -251,7 +251,7 @@ namespace ChibiDracula.Logic.Stage {
 
 				Vector2 dir = victim.Position - Stage.Player.Position;
 				Orientation = GameMath.VectorAngle(dir);
-				dir = GameMath.VectorSetLength(dir, 40);
+				dir = GameMath.VectorSetLength(dir, GameGlobals.BiteRadius);
 				dir.Y = dir.Y * 0.5f;
 
 				this.Position = victim.Position - dir;
@@ -313,7 +313,7 @@ namespace ChibiDracula.Logic.Stage {
 						if (!GameMath.ZeroLength(movement)) movement.Normalize();
 						UpdateMouseMovement(ref movement);
 						if (movement.LengthSquared() > 1) movement.Normalize();
-						entityBody.LinearVelocity = movement * 200f * (IsStunned ? 0.5f : 1); // Divide por dos si esta confundido
+						entityBody.LinearVelocity = movement * GameGlobals.PlayerSpeed * (IsStunned ? GameGlobals.PlayerStunScale : 1); // Divide por dos si esta confundido
 
 						UpdateInteractable();
 
@@ -324,7 +324,7 @@ namespace ChibiDracula.Logic.Stage {
 						break;
 					case PlayerState.Drinking:
 						this.entityBody.LinearVelocity = Vector2.Zero;
-						if (Stage.Timer.TimeSince(waitTime) > 2000) State = PlayerState.Standard;
+						if (Stage.Timer.TimeSince(waitTime) > GameGlobals.PlayerDrinkTime) State = PlayerState.Standard;
 						break;
 					case PlayerState.Hidden:
 						this.entityBody.LinearVelocity = Vector2.Zero;

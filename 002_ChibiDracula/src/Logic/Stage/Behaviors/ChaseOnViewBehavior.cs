@@ -30,10 +30,10 @@ namespace ChibiDracula.Logic.Stage.Behaviors
         {
             isPursuing = false;
 
-            guardChaseSpeed = 0.19999999f * multiplier;
-            guardChaseTimeWithoutBeingTired = 2000;
-            guardAlertTime = 1200f / multiplier + 120f * GameMath.Random.NextFloat();
-            guardWaitAfterChase = 4000 + 400 * GameMath.Random.NextFloat();
+            guardChaseSpeed = GameGlobals.GuardChaseSpeed * multiplier;
+            guardChaseTimeWithoutBeingTired = GameGlobals.GuardChaseTimeWithoutBeingTired;
+            guardAlertTime = GameGlobals.GuardAlertTime / multiplier + 120f * GameMath.Random.NextFloat();
+            guardWaitAfterChase = GameGlobals.GuardWaitAfterChase + 400 * GameMath.Random.NextFloat();
         }
 
         public override void OnEnabled()
@@ -98,7 +98,7 @@ namespace ChibiDracula.Logic.Stage.Behaviors
                     }
                     break;
                 case NPCState.Chase:
-                    if (Stage.Timer.TimeSince(waitStartTime) >= 2000)
+                    if (Stage.Timer.TimeSince(waitStartTime) >= GameGlobals.GuardChaseTimeWithoutBeingTired)
                     {
                         waitStartTime = Stage.Timer.TotalTime;
                         Character.State = NPCState.ChaseTired;
@@ -113,9 +113,9 @@ namespace ChibiDracula.Logic.Stage.Behaviors
                         if (isPlayerNearBy || path == null)
                         {
                             Int2 cell = Stage.WorldPosToCell(Character.Position);
-                            Int2 cellBig = Stage.WorldPosToCell(Stage.Player.Position);
+                            Int2 playerCell = Stage.WorldPosToCell(Stage.Player.Position);
 
-                            path = Stage.Paths.GetPath(cell, cellBig);
+                            path = Stage.Paths.GetPath(cell, playerCell);
 
                             pathIndex = 0;
                             if (path.Count > 1)
@@ -144,7 +144,7 @@ namespace ChibiDracula.Logic.Stage.Behaviors
                     }
                     break;
                 case NPCState.ChaseTired:
-                    if (Stage.Timer.TimeSince(waitStartTime) > 3000)
+                    if (Stage.Timer.TimeSince(waitStartTime) > GameGlobals.GuardTiredTime)
                     {
                         waitStartTime = Stage.Timer.TotalTime;
                         Character.State = NPCState.Alert;

@@ -33,11 +33,10 @@ internal class EscapePlayerBehavior : NPCBehavior
 			safeTarget = patrolPoints[0];
 			foreach (Vector2 item in patrolPoints)
 			{
-				Vector2 val = item - Stage.Player.Position;
-				if (val.LengthSquared() > distancia)
+				Vector2 fromPlayer = item - Stage.Player.Position;
+				if (fromPlayer.LengthSquared() > distancia)
 				{
-					val = item - Stage.Player.Position;
-					distancia = val.LengthSquared();
+					distancia = fromPlayer.LengthSquared();
 					safeTarget = item;
 				}
 			}
@@ -48,7 +47,7 @@ internal class EscapePlayerBehavior : NPCBehavior
 		{
 			this.patrolPoints = patrolPoints;
 			waitStartTime = Stage.Timer.TotalTime;
-			speed = 0.08f;
+			speed = GameGlobals.GuardPatrolSpeed;
 			enabled = false;
 		}
 
@@ -74,8 +73,7 @@ internal class EscapePlayerBehavior : NPCBehavior
 			}
 			if (Stage.Player.CharmTimeLeft <= 0 && IsPlayerNear())
 			{
-				Vector2 vector = Stage.Player.Position - Character.Position;
-				if (GameMath.MinimumAngleDifferenceRadians(GameMath.VectorAngle(vector), Character.Orientation) <= Character.FOV * 0.5f)
+				if (GameMath.MinimumAngleDifferenceRadians(GameMath.VectorAngle(Stage.Player.Position - Character.Position), Character.Orientation) <= Character.FOV * 0.5f)
 				{
 					return true;
 				}
@@ -96,10 +94,9 @@ internal class EscapePlayerBehavior : NPCBehavior
 				{
 					if (playerNear)
 					{
-						Vector2 vector = Stage.Player.Position - Character.Position;
-						Character.Orientation = GameMath.VectorAngle(vector);
+						Character.Orientation = GameMath.VectorAngle(Stage.Player.Position - Character.Position);
 					}
-					if (Stage.Timer.TimeSince(waitStartTime) > 1200)
+					if (Stage.Timer.TimeSince(waitStartTime) > GameGlobals.GuardAlertTime)
 					{
 						if (playerNear)
 						{
@@ -120,8 +117,6 @@ internal class EscapePlayerBehavior : NPCBehavior
 				{
 					if (playerNear)
 					{
-						_ = Stage.WorldPosToCell(Character.Position);
-						_ = Stage.WorldPosToCell(Stage.Player.Position);
 						calculatePath();
 						pathIndex = 0;
 						if (path.Count > 1)
@@ -129,7 +124,7 @@ internal class EscapePlayerBehavior : NPCBehavior
 							pathIndex = 1;
 						}
 					}
-					if (path != null && Move(Stage.CellToWorldPos(path[pathIndex]), 0.19999999f))
+					if (path != null && Move(Stage.CellToWorldPos(path[pathIndex]), GameGlobals.GuardChaseSpeed))
 					{
 						pathIndex++;
 						if (pathIndex >= path.Count - 1)
@@ -148,7 +143,7 @@ internal class EscapePlayerBehavior : NPCBehavior
 						waitStartTime = Stage.Timer.TotalTime;
 						Character.State = NPCState.Chase;
 					}
-					else if (Stage.Timer.TimeSince(waitStartTime) > 4000)
+					else if (Stage.Timer.TimeSince(waitStartTime) > GameGlobals.GuardWaitAfterChase)
 					{
 						enabled = false;
 					}

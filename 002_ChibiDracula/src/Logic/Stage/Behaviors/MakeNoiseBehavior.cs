@@ -39,7 +39,7 @@ namespace ChibiDracula.Logic.Stage.Behaviors {
 						Character.Orientation = GameMath.VectorAngle(Stage.Player.Position - Character.Position);
 						Stage.Threat = near ? ThreatState.LineOfSight : ThreatState.None;
 					}
-					if(Stage.Timer.TimeSince(startTime) > 1200) {
+					if(Stage.Timer.TimeSince(startTime) > GameGlobals.GuardAlertTime) {
 						if(near) {
 							startTime = Character.Stage.Timer.TotalTime;
 							Character.MakeNoise();
@@ -51,7 +51,7 @@ namespace ChibiDracula.Logic.Stage.Behaviors {
 					}
 					break;
 				case NPCState.ChaseWait:
-					if(Character.Stage.Timer.TimeSince(startTime) > 4000) {
+					if(Character.Stage.Timer.TimeSince(startTime) > GameGlobals.GuardWaitAfterChase) {
 						Character.State = NPCState.Alert;
 						enabled = false;
 					}

@@ -75,9 +75,9 @@ namespace ChibiDracula.Logic.Stage.Behaviors
 
         private void updateWaitOrientation()
         {
-            Vector2 dir = Stage.WorldPosToCell(patrolPoints[patrolPointIndex]);
-            Vector2 dir2 = Stage.WorldPosToCell(Character.Position);
-            Character.Orientation = GameMath.DirectionToAngle(GameMath.AngleTo4Direction(GameMath.VectorAngle(dir - dir2)));
+            Vector2 targetCell = Stage.WorldPosToCell(patrolPoints[patrolPointIndex]);
+            Vector2 currentCell = Stage.WorldPosToCell(Character.Position);
+            Character.Orientation = GameMath.DirectionToAngle(GameMath.AngleTo4Direction(GameMath.VectorAngle(targetCell - currentCell)));
         }
 
         public override void PerformAction()

@@ -50,7 +50,7 @@ namespace ChibiDracula.Logic.Stage.Behaviors {
 					if(near) {
 						Character.Orientation = GameMath.VectorAngle(Stage.Player.Position - Character.Position);
 					}
-					if(Stage.Timer.TimeSince(waitStartTime) > 1200) {
+					if(Stage.Timer.TimeSince(waitStartTime) > GameGlobals.GuardAlertTime) {
 						if(IsPlayerTooClose() || IsPlayerInViewCone(Stage.Level.TileSize.X * Character.VisualRadius)) {
 							Character.State = NPCState.Shooting;
 							Shoot();
@@ -65,7 +65,7 @@ namespace ChibiDracula.Logic.Stage.Behaviors {
 					if(near) {
 						Character.Orientation = GameMath.VectorAngle(Stage.Player.Position - Character.Position);
 					}
-					if(Stage.Timer.TimeSince(waitStartTime) > 3000) {
+					if(Stage.Timer.TimeSince(waitStartTime) > GameGlobals.GuardShootTime) {
 						if(IsPlayerTooClose() || IsPlayerInViewCone(Stage.Level.TileSize.X * Character.VisualRadius)) {
 							Shoot();
 							waitStartTime = Stage.Timer.TotalTime;

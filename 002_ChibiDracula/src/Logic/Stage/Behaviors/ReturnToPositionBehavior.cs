@@ -52,7 +52,7 @@ namespace ChibiDracula.Logic.Stage.Behaviors
             if (this.pathIndex >= this.path.Count)
                 return;
 
-            if (this.Move(this.Stage.CellToWorldPos(this.path[this.pathIndex]), 0.08f))
+            if (this.Move(this.Stage.CellToWorldPos(this.path[this.pathIndex]), GameGlobals.GuardPatrolSpeed))
                 this.pathIndex++;
         }
 

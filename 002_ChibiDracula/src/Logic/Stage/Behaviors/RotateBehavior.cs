@@ -58,7 +58,7 @@ namespace ChibiDracula.Logic.Stage.Behaviors
         public RotateBehavior(NPCEntity character, List<int> rotationList, float multiplier)
             : base(character)
         {
-            pauseTime = 4000.0f / multiplier;
+            pauseTime = GameGlobals.GuardRotatePause / multiplier;
             waitTime = this.Stage.Timer.TotalTime;
             rotIndex = 0;
             rotList = rotationList;
@@ -131,7 +131,7 @@ namespace ChibiDracula.Logic.Stage.Behaviors
         private void applyRotation()
         {
             int pos = rotList[rotIndex] % 4;
-            Character.Orientation = (float)(MathHelper.PiOver2 * pos);
+            Character.Orientation = MathHelper.PiOver2 * pos;
         }
         #endregion
     }

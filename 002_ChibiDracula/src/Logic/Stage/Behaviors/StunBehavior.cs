@@ -69,7 +69,7 @@ namespace ChibiDracula.Logic.Stage.Behaviors
         {
             Character.State = NPCState.ChaseTired;
 
-            if (this.Stage.Timer.TimeSince(waitTime) > (7 * 1000))
+            if (this.Stage.Timer.TimeSince(waitTime) > GameGlobals.GuardStunTime)
             {
                 stunned = false;
             }

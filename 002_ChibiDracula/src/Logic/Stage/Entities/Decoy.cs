@@ -15,7 +15,7 @@ namespace ChibiDracula.Logic.Stage.Entities
     {
         private long waitTime;
 
-        private const int TIME = 4000;
+        private const int TIME = GameGlobals.PlayerPowerDecoyCountdown;
         private int countdownTimeLeft;
         public int CountdownTimeLeft
         {

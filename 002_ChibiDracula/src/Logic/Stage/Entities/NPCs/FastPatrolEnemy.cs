@@ -22,9 +22,9 @@ namespace ChibiDracula.Logic.Stage.Entities.NPCs
             : base(stage, path[0])
         {
             ruleSet.AddBehavior(new StunBehavior(this));
-            ruleSet.AddBehavior(new ChaseOnViewBehavior(this, 1.25f));
+            ruleSet.AddBehavior(new ChaseOnViewBehavior(this, GameGlobals.GuardFastMultiplier));
             ruleSet.AddBehavior(new NoisePatrolBehavior(this));
-            ruleSet.AddBehavior(new PatrolBehavior(this, path, 1.25f));
+            ruleSet.AddBehavior(new PatrolBehavior(this, path, GameGlobals.GuardFastMultiplier));
 
             switch (stage.Parameters.Level.World.Index)
             {

@@ -11,7 +11,7 @@ namespace ChibiDracula.Logic.Stage.Entities.NPCs
             : base(stage, path[0])
         {
             this.FOV = MathHelper.PiOver2;
-            this.VisualRadius = 5;
+            this.VisualRadius = GameGlobals.GuardVisualRangedRadius;
             this.ruleSet.AddBehavior(new Logic.Stage.Behaviors.StunBehavior(this));
             this.ruleSet.AddBehavior(new Behaviors.RangedBehavior(this));
             this.ruleSet.AddBehavior(new Behaviors.NoisePatrolBehavior(this));

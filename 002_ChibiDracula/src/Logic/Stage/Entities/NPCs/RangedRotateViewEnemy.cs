@@ -9,7 +9,7 @@ namespace ChibiDracula.Logic.Stage.Entities.NPCs
              : base(stage, startingPos)
         {
             FOV = MathHelper.PiOver2;
-            VisualRadius = 5;//Set Visual Range of enemy
+            VisualRadius = GameGlobals.GuardVisualRangedRadius;//Set Visual Range of enemy
 
             ruleSet.AddBehavior(new StunBehavior(this));
             ruleSet.AddBehavior(new RangedBehavior(this));

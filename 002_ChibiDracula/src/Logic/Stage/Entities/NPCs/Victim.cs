@@ -65,7 +65,7 @@ namespace ChibiDracula.Logic.Stage.Entities.NPCs
 
         public override void Update()
         {
-            if (State == NPCState.BeingEaten && Stage.Timer.TimeSince(waitTime) > 2000)
+            if (State == NPCState.BeingEaten && Stage.Timer.TimeSince(waitTime) > GameGlobals.PlayerDrinkTime)
             {
                 State = NPCState.Dead;
             }
