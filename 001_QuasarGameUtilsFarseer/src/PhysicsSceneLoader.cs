@@ -100,9 +100,9 @@ namespace Quasar.GameUtils.Farseer
             Vertices verts = new Vertices(vertices);
             verts.ForceCounterClockWise();
 
-            List<Vertices> triangle = Triangulate.ConvexPartition(verts, TriangulationAlgorithm.Bayazit, true, 0.001f);  
+            List<Vertices> convexParts = Triangulate.ConvexPartition(verts, TriangulationAlgorithm.Bayazit, true, 0.001f);  
 
-            FixtureFactory.AttachCompoundPolygon(triangle, 1, body);
+            FixtureFactory.AttachCompoundPolygon(convexParts, 1, body);
         }
 
         static void CreateBoxGeom(XElement xe, Body body)

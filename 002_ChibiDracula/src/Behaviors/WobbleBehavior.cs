@@ -55,13 +55,13 @@ internal class WobbleBehavior : Behavior
 
 		public override void DoUpdate(Element element)
 		{
-			float timer = (float)Timer.DefaultTimer.TimeSince(startWobble) * 0.001f;
-			if (timer >= length)
+			float elapsedSeconds = Timer.DefaultTimer.TimeSince(startWobble) * 0.001f;
+			if (elapsedSeconds >= length)
 			{
 				element.Transform.Scale = baseScale;
 				return;
 			}
-			float perc = GameMath.Saturate(timer / length);
+			float perc = GameMath.Saturate(elapsedSeconds / length);
 			float x = (float)Math.Sin(Timer.DefaultTimer.TotalTimeSeconds * speed);
 			float y = (float)Math.Cos(Timer.DefaultTimer.TotalTimeSeconds * speed);
 			element.Transform.Scale = Vector3.Lerp(new Vector3(baseScale.X + x * variation.X, baseScale.Y + y * variation.Y, baseScale.Z + x * variation.Z), baseScale, perc);

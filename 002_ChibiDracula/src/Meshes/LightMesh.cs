@@ -139,16 +139,16 @@ namespace ChibiDracula.Meshes {
 				for(int i = 0;i < segments;i++) {
 					int start = i * 9;
 					int backIndex = i * 2 + 1;
-					int frontIndex = backIndex + 2;
+					int nextBackIndex = backIndex + 2;
 					buffer[start] = 0;
 					buffer[start + 2] = (short)backIndex;
-					buffer[start + 1] = (short)frontIndex;
+					buffer[start + 1] = (short)nextBackIndex;
 					buffer[start + 3] = (short)backIndex;
 					buffer[start + 5] = (short)(backIndex + 1);
-					buffer[start + 4] = (short)frontIndex;
+					buffer[start + 4] = (short)nextBackIndex;
 					buffer[start + 6] = (short)(backIndex + 1);
-					buffer[start + 8] = (short)(frontIndex + 1);
-					buffer[start + 7] = (short)frontIndex;
+					buffer[start + 8] = (short)(nextBackIndex + 1);
+					buffer[start + 7] = (short)nextBackIndex;
 				}
 			}
 			updateMesh();

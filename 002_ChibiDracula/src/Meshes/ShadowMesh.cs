@@ -127,14 +127,13 @@ namespace ChibiDracula.Meshes
 
             public int CompareTo(Edge other)
             {
-                float thisDist, otherDist;
+                float distA, distB;
 
-                Vector2 v = pointA - other.pointA;
-                thisDist = v.LengthSquared();
-                otherDist = ( pointB - other.pointB ).LengthSquared();
+                distA = ( pointA - other.pointA ).LengthSquared();
+                distB = ( pointB - other.pointB ).LengthSquared();
 
-                if (thisDist + otherDist <= 0) return 0;
-                else return (int)(thisDist + otherDist);
+                if (distA + distB <= 0) return 0;
+                else return (int)(distA + distB);
             }
         }
         #endregion

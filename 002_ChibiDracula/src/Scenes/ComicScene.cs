@@ -61,10 +61,10 @@ namespace ChibiDracula.Scenes
 
             var layout = Quasar.GameUtils.MiGUI.Definition.Layout.Load("GuiLayouts/Comics/" + id, Engine.GUISize).Children.First();
 
-            var bid = id;
+            var backgroundId = id;
             if (id == 6)
-                bid = 1;
-            var sprite = new Sized2DRectangleMesh(new Vector2(1280,960),Quasar.Textures.TextureManager.Textures["Comic/BG" + GameMath.IntToString( bid)]);
+                backgroundId = 1;
+            var sprite = new Sized2DRectangleMesh(new Vector2(1280,960),Quasar.Textures.TextureManager.Textures["Comic/BG" + GameMath.IntToString( backgroundId)]);
             base.Add(new RenderItem(sprite));
 
             this.pagesItem = new RenderItem();

@@ -101,9 +101,9 @@ namespace ChibiDracula.Scenes {
 						entityItem = new TrapDoorItem(entity as TrapDoor,this);
 					else if(entity is ExitHideout) {
 						entityItem = new ExitItem(entity as ExitHideout,this);
-						ExitParticlesItem eallItem = new ExitParticlesItem(entity as ExitHideout,this);
-						eallItem.setLayer("Ceiling");
-						Add(eallItem);
+						ExitParticlesItem exitParticlesItem = new ExitParticlesItem(entity as ExitHideout,this);
+						exitParticlesItem.setLayer("Ceiling");
+						Add(exitParticlesItem);
 					}
 					else if(entity is Hideout) {
 						entityItem = new HideoutItem(entity as Hideout,this);

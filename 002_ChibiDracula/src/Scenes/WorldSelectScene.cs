@@ -163,7 +163,7 @@ namespace ChibiDracula.Scenes
 
             public WorldItem(WorldDefinition world)
             {
-                var leveldata = CampaignPersistentGameData.Instance.CampaignUnlockData.GetWorldData(world.Index);
+                var worldData = CampaignPersistentGameData.Instance.CampaignUnlockData.GetWorldData(world.Index);
                 var atlas = AtlasManager.Atlas["GUI"];
                 // The atlas region name is built from the world Id, so an Id of 2 needs a
                 // "ButtonWorld2" entry in the GUI atlas.

@@ -28,14 +28,14 @@ internal class MainMenuSection : GUISection
 		{
 			InputManager.ClearIndices();
 			InputManager.ClearForcedPlayerIndex();
-			Group group1 = new Group(base.Layout);
-			group1.SetId("MainMenuGroup");
-			base.Layout.AddButton(group1, "Start", "START".Translate(), OnPlayGame);
-			base.Layout.AddButton(group1, "Credits", "CREDITS".Translate(), OnCreditsClick);
-			base.Layout.AddControl(group1);
-			ButtonInstructions bi1 = new ButtonInstructions(base.Layout);
-			bi1.AddInstructions(InputManager.MenuInputCodes.Ok, "OK".Translate());
-			base.Layout.AddControl(bi1);
+			Group group = new Group(base.Layout);
+			group.SetId("MainMenuGroup");
+			base.Layout.AddButton(group, "Start", "START".Translate(), OnPlayGame);
+			base.Layout.AddButton(group, "Credits", "CREDITS".Translate(), OnCreditsClick);
+			base.Layout.AddControl(group);
+			ButtonInstructions instructions = new ButtonInstructions(base.Layout);
+			instructions.AddInstructions(InputManager.MenuInputCodes.Ok, "OK".Translate());
+			base.Layout.AddControl(instructions);
 			mainMenuControl = new MainMenuControl(base.Layout);
 			mainMenuControl.OnInteraction += mmc_OnInteraction;
 			base.Layout.AddControl(mainMenuControl);

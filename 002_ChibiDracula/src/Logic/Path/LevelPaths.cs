@@ -25,13 +25,11 @@ internal class LevelPaths
 			}
 			if (path.Count > 1 && path[0] == start)
 			{
-				Int2 p = path[1];
-				Microsoft.Xna.Framework.Vector2 vector = p.ToVector2() - start.ToVector2();
-				float distance = vector.LengthSquared();
-				p = path[1];
-				vector = p.ToVector2() - path[0].ToVector2();
-				float distance2 = vector.LengthSquared();
-				if (distance < distance2)
+				Microsoft.Xna.Framework.Vector2 vector = path[1].ToVector2() - start.ToVector2();
+				float distanceFromStart = vector.LengthSquared();
+				vector = path[1].ToVector2() - path[0].ToVector2();
+				float distanceFromFirst = vector.LengthSquared();
+				if (distanceFromStart < distanceFromFirst)
 				{
 					path.RemoveAt(0);
 				}
@@ -51,8 +49,7 @@ internal class LevelPaths
 					}
 				}
 			}
-			path = ((optimized.Count < path.Count) ? optimized : path);
-			return path;
+			return (optimized.Count < path.Count) ? optimized : path;
 		}
 
 		public void UpdatePaths(Int2 lowerLeft, Int2 topRight, CellType type)
@@ -82,35 +79,35 @@ internal class LevelPaths
 				return true;
 			}
 			bool steep = Math.Abs(destination.Y - source.Y) > Math.Abs(destination.X - source.X);
-			int tox = source.X;
-			int tour = destination.X;
-			int tiy = source.Y;
-			int toy = destination.Y;
+			int x0 = source.X;
+			int x1 = destination.X;
+			int y0 = source.Y;
+			int y1 = destination.Y;
 			if (steep)
 			{
-				int t = tox;
-				tox = tiy;
-				tiy = t;
-				t = tour;
-				tour = toy;
-				toy = t;
+				int t = x0;
+				x0 = y0;
+				y0 = t;
+				t = x1;
+				x1 = y1;
+				y1 = t;
 			}
-			if (tox > tour)
+			if (x0 > x1)
 			{
-				int t = tox;
-				tox = tour;
-				tour = t;
-				t = tiy;
-				tiy = toy;
-				toy = t;
+				int t = x0;
+				x0 = x1;
+				x1 = t;
+				t = y0;
+				y0 = y1;
+				y1 = t;
 			}
-			int deltax = tour - tox;
-			int deltay = Math.Abs(toy - tiy);
+			int deltax = x1 - x0;
+			int deltay = Math.Abs(y1 - y0);
 			SearchParameters p = (viewOnly ? SearchParameters.Viewable : SearchParameters.Walkable);
-			if (tox == tour)
+			if (x0 == x1)
 			{
-				int sx = tox;
-				for (int i = Math.Min(tiy, toy); i != Math.Max(tiy, toy); i++)
+				int sx = x0;
+				for (int i = Math.Min(y0, y1); i != Math.Max(y0, y1); i++)
 				{
 					if (!TileValidAndEmpty(new Int2(steep ? i : sx, steep ? sx : i), p))
 					{
@@ -120,24 +117,24 @@ internal class LevelPaths
 			}
 			else if (deltax == deltay)
 			{
-				int sy = tiy;
-				int ystep = ((tiy < toy) ? 1 : (-1));
-				for (int sx = tox; sx < tour; sx++)
+				int sy = y0;
+				int ystep = ((y0 < y1) ? 1 : (-1));
+				for (int sx = x0; sx < x1; sx++)
 				{
-					if (sx != tox && !TileValidAndEmpty(new Int2(sx, sy), p))
+					if (sx != x0 && !TileValidAndEmpty(new Int2(sx, sy), p))
 					{
 						return false;
 					}
-					bool isValidAndFree = TileValidAndEmpty(new Int2(sx, sy + ystep), p);
-					bool isValidAndFree2 = TileValidAndEmpty(new Int2(sx + 1, sy), p);
+					bool yStepFree = TileValidAndEmpty(new Int2(sx, sy + ystep), p);
+					bool xStepFree = TileValidAndEmpty(new Int2(sx + 1, sy), p);
 					if (viewOnly)
 					{
-						if (!isValidAndFree && !isValidAndFree2)
+						if (!yStepFree && !xStepFree)
 						{
 							return false;
 						}
 					}
-					else if (!isValidAndFree || !isValidAndFree2)
+					else if (!yStepFree || !xStepFree)
 					{
 						return false;
 					}
@@ -147,12 +144,12 @@ internal class LevelPaths
 			else
 			{
 				float error = 0f;
-				float deltaerr = Math.Abs((float)deltay / (float)deltax);
-				int ystep = ((tiy < toy) ? 1 : (-1));
-				int sy = tiy;
-				for (int sx = tox; sx != tour; sx++)
+				float deltaerr = Math.Abs((float)deltay / deltax);
+				int ystep = ((y0 < y1) ? 1 : (-1));
+				int sy = y0;
+				for (int sx = x0; sx != x1; sx++)
 				{
-					if (sx != tox && !TileValidAndEmpty(new Int2(steep ? sy : sx, steep ? sx : sy), p))
+					if (sx != x0 && !TileValidAndEmpty(new Int2(steep ? sy : sx, steep ? sx : sy), p))
 					{
 						return false;
 					}

@@ -270,10 +270,10 @@ namespace ChibiDracula.Logic.Stage {
 		public bool Hide(Hideout hideout) {
 			if (state != PlayerState.Hidden && state != PlayerState.Dead) {
 				this.hideout = hideout;
-				Vector2 previusPos = Position;
+				Vector2 previousPos = Position;
 				State = PlayerState.Hidden;
 				interactableEntity = null;
-				if (OnHide != null) OnHide(hideout, previusPos);
+				if (OnHide != null) OnHide(hideout, previousPos);
 
 				return true;
 			}

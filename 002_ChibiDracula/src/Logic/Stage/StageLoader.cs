@@ -31,9 +31,7 @@ namespace ChibiDracula.Logic.Stage
 
         public ChibiDracula.Logic.Stage.Stage LoadStage()
         {
-            ChibiDracula.Logic.Stage.Stage stage = new ChibiDracula.Logic.Stage.Stage(stageParameters);
-
-            return stage;
+            return new ChibiDracula.Logic.Stage.Stage(stageParameters);
         }
     }
 }

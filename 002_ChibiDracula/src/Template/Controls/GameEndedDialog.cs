@@ -234,22 +234,22 @@ namespace ChibiDracula.Template.Controls
             }
             for (int i = 0; i < starLayouts.Length; i++)
             {
-                string atlas = null;
+                string starTile = null;
                 switch (i)
                 {
                     case 0:
-                        atlas = game.VictoryStar ? "StarVictory" : null;
+                        starTile = game.VictoryStar ? "StarVictory" : null;
                         break;
                     case 1:
-                        atlas = game.CoinsStar ? "StarCoins" : null;
+                        starTile = game.CoinsStar ? "StarCoins" : null;
                         break;
                     case 2:
-                        atlas = game.StealthStar ? "StarStealth" : null;
+                        starTile = game.StealthStar ? "StarStealth" : null;
                         break;
                 }
-                if (atlas != null)
+                if (starTile != null)
                 {
-                    var msh = new Sized2DRectangleMesh(avatarAtl, atlas);
+                    var msh = new Sized2DRectangleMesh(avatarAtl, starTile);
                     msh.Size = starLayouts[i].size;
                     stars[i] = new RenderItem(msh);
                     stars[i].Transform.Translation = starLayouts[i].position.ToVector3();

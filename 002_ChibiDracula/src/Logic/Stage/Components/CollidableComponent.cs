@@ -113,9 +113,9 @@ namespace ChibiDracula.Logic.Stage.Components
         //------------------------------------------------------------------------------------
         protected void updateStagePaths()
         {
-            var uLeft = stage.WorldPosToCell(position - size * 0.5f + stage.Level.TileSize * 0.5f);
-            var rLeft = uLeft + stage.WorldPosToCell(size + stage.Level.TileSize * 0.5f);
-            stage.Paths.UpdatePaths(uLeft, rLeft, Enabled ? CellType.Blocked : CellType.Walkable);
+            var lowerLeft = stage.WorldPosToCell(position - size * 0.5f + stage.Level.TileSize * 0.5f);
+            var topRight = lowerLeft + stage.WorldPosToCell(size + stage.Level.TileSize * 0.5f);
+            stage.Paths.UpdatePaths(lowerLeft, topRight, Enabled ? CellType.Blocked : CellType.Walkable);
         }
     }
 }
