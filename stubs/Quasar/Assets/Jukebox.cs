@@ -1,7 +1,7 @@
 // Stand-in for the maker's engine (Quasar.*): the Jukebox (BaseGame's music player; plays nothing).
 namespace Quasar.GameUtils.Audio
 {
-    public partial class Jukebox
+    public class Jukebox
     {
         public float Volume { get; set; } = 1f;
         public void StartSonglist(string name) { }
