@@ -1,4 +1,4 @@
-// The campaign: comics, world and level select, loading a level, progress saved (issue 6).
+// The campaign: comics, world and level select, loading a level, progress saved.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// The main menu, settings and extras (issue 5).
+// The main menu, settings and extras.
 using System.IO;
 using System.Linq;
 using ChibiDracula.Template.Controls;

@@ -1,4 +1,4 @@
-// Pause and the end of a level (issue 8): the first level played with the stand-in pad; the rules
+// Pause and the end of a level: the first level played with the stand-in pad; the rules
 // on levels whose end is brought about in this process.
 using System;
 using System.Collections.Generic;

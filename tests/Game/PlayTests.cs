@@ -1,4 +1,4 @@
-// Levels load and play (issue 7): shipped levels reached through the campaign and played with the
+// Levels load and play: shipped levels reached through the campaign and played with the
 // stand-in pad. Positions in the text view are the level's, 64 units a tile.
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// The rules that a level's play rests on (issue 7), on the game's own classes: shipped maps loaded
+// The rules that a level's play rests on, on the game's own classes: shipped maps loaded
 // into a Stage in this process and stepped frame by frame.
 using System;
 using System.Collections.Generic;
@@ -18,7 +18,6 @@ using Quasar.Global;
 using Quasar.Global.Vertex;
 using Xunit;
 using static Tests.MeshBuffers;
-using Level = ChibiDracula.Logic.Stage.Stage;
 
 namespace Tests.Game
 {
@@ -26,15 +25,15 @@ namespace Tests.Game
     public class StageRulesTests
     {
         /// <summary>TileMaps/W_L, playing.</summary>
-        static Level Load(int world, int level)
+        static Stage Load(int world, int level)
         {
-            var stage = new Level(new StageParameters { PlayerIndex = PlayerIndex.One, Level = WorldDefinitionManager.GetWorld(world - 1).Levels[level - 1] });
+            var stage = new Stage(new StageParameters { PlayerIndex = PlayerIndex.One, Level = WorldDefinitionManager.GetWorld(world - 1).Levels[level - 1] });
             stage.StartGame();
             return stage;
         }
 
         /// <summary>Frames of 1/60 s: the engine's clock, then the stage.</summary>
-        static void Run(Level stage, int ms)
+        static void Run(Stage stage, int ms)
         {
             for (int i = 0; i < ms * 60 / 1000; i++)
             {
@@ -43,8 +42,8 @@ namespace Tests.Game
             }
         }
 
-        static T One<T>(Level stage, Func<T, bool> where = null) => stage.Entities.OfType<T>().First(where ?? (_ => true));
-        static PickableEntity Power(Level stage, PowerUp p) => One<PickableEntity>(stage, e => e.PowerUp == p);
+        static T One<T>(Stage stage, Func<T, bool> where = null) => stage.Entities.OfType<T>().First(where ?? (_ => true));
+        static PickableEntity Power(Stage stage, PowerUp p) => One<PickableEntity>(stage, e => e.PowerUp == p);
         static Vector2 Tile(int x, int y) => new Vector2(x * 64 + 32, y * 64 + 32);
 
         [Fact]
@@ -335,7 +334,7 @@ namespace Tests.Game
             GameManager.StartGame();
             try
             {
-                CampaignGameData Play(int level, Action<Level> act)
+                CampaignGameData Play(int level, Action<Stage> act)
                 {
                     var persistent = CampaignPersistentGameData.Instance;
                     persistent.InitGameParameters();
@@ -347,7 +346,7 @@ namespace Tests.Game
                     act(game.Stage);
                     return game;
                 }
-                void Win(Level stage)
+                void Win(Stage stage)
                 {
                     stage.Player.Interact(One<ExitHideout>(stage)); // closed while a victim lives
                     Assert.False(stage.IsFinished);
