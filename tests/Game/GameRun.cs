@@ -37,7 +37,7 @@ namespace Tests.Game
 
         public GameRun Play(params string[] commands)
         {
-            var dir = AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("002_ChibiDracula", "bin"));
+            var dir = AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("ChibiDracula", "bin"));
             var info = new ProcessStartInfo("dotnet", Path.Combine(dir, "ChibiDracula.dll"))
             {
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
