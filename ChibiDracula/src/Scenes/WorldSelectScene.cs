@@ -63,7 +63,7 @@ namespace ChibiDracula.Scenes
             base.Add(item);
 
             // The vampire animation uses a 150 x 150 quad and its own sprite-animation shader.
-            var animation = new SpriteAnimationItem(SpriteAnimationManager.Sets["Vampire"], TextureManager.Textures["WorldMaps/Vampire"] as Texture, new Vector2(150));
+            var animation = new SpriteAnimationItem(SpriteAnimationManager.Sets["Vampire"], TextureManager.Textures["WorldMaps/Vampire"], new Vector2(150));
             animation.Mesh.Shader = ShaderManager.Shaders["SpriteAnims/SimpleSpriteAnim"];
             animation.Transform.Translation = new Vector3(-320f, 20f, 0f);
             base.Add(animation);

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 
 using Quasar;
 using Quasar.Elements;
@@ -35,7 +34,7 @@ namespace ChibiDracula.Items.Game
 
             var spriteSet = SpriteAnimationSet.Load("Cat");
 
-            catSprite = new SpriteAnimationItem(spriteSet, (Texture2D)TextureManager.Textures["SpriteSheets/Cat"], cat.Stage.Level.TileSize);
+            catSprite = new SpriteAnimationItem(spriteSet, TextureManager.Textures["SpriteSheets/Cat"], cat.Stage.Level.TileSize);
             catSprite.Mesh.Shader = ShaderManager.Shaders["SpriteAnims/SimpleSpriteAnim"];
 
             addChild(catSprite);
