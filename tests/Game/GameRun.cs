@@ -32,13 +32,28 @@ namespace Tests.Game
             return new XElement("Unlock", new XElement("Worlds", World(castle, true), World(village ?? new int[3], village != null))).ToString();
         }
 
+        string gameFolder = AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("ChibiDracula", "bin"));
+
+        /// <summary>Plays a copy of the built game whose TileMaps/<paramref name="level"/>.tmx is the given map.</summary>
+        public GameRun WithMap(string level, string map)
+        {
+            var copy = Path.Combine(Home, "game");
+            foreach (var file in Directory.GetFiles(gameFolder, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(copy, Path.GetRelativePath(gameFolder, file))));
+                File.Copy(file, Path.Combine(copy, Path.GetRelativePath(gameFolder, file)));
+            }
+            File.Copy(map, Path.Combine(copy, "Content", "TileMaps", level + ".tmx"), true);
+            gameFolder = copy;
+            return this;
+        }
+
         public string Output { get; private set; }
         public string Errors { get; private set; }
 
         public GameRun Play(params string[] commands)
         {
-            var dir = AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("ChibiDracula", "bin"));
-            var info = new ProcessStartInfo("dotnet", Path.Combine(dir, "ChibiDracula.dll"))
+            var info = new ProcessStartInfo("dotnet", Path.Combine(gameFolder, "ChibiDracula.dll"))
             {
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
             };

@@ -52,6 +52,17 @@ namespace Tests.Game
         }
 
         [Fact]
+        public void AGuardWithinEarshotOfAClockGoesToIt()
+        {
+            // A clock at (352, 480) rings every 3 s; a guard patrols at (672, 288), in earshot.
+            var run = new GameRun().WithMap("1_1", Path.Combine(System.AppContext.BaseDirectory, "Maps", "clock_guard.tmx"))
+                .Play(FirstPlay.Concat(new[] { "wait 4500", "screen" }).ToArray());
+            Assert.Equal("", run.Errors);
+            Assert.Contains("ClockItem (352, 480)", run.Screens[0]);
+            Assert.Contains("EnemyItem (563.08, 374.46)", run.Screens[0]); // on its way to the clock
+        }
+
+        [Fact]
         public void AGuardSeesAndCatchesThePlayerAndTheLevelIsLost()
         {
             var run = Play(2, "stick 1 0 2000", "press A", "stick 1 0 1500", "wait 4000", "screen", "wait 4000", "screen");

@@ -61,7 +61,7 @@ namespace Tests.Game
             Assert.Equal(new Int2(7, 2), path.Last());
             Assert.Contains(path, c => c.Y >= 5);
             for (int i = 1; i < path.Count; i++) Assert.True(paths.TryTileCast(path[i - 1], path[i], false));
-            Assert.Equal(new[] { new Int2(5, 2) }, paths.GetPath(new Int2(5, 2), new Int2(6, 2))); // into the wall: nowhere
+            Assert.Equal(new[] { new Int2(5, 2), new Int2(5, 3), new Int2(6, 3) }, paths.GetPath(new Int2(5, 2), new Int2(6, 3))); // a blocked goal is reached, not through the wall
         }
 
         [Fact]

@@ -272,8 +272,9 @@ namespace ChibiDracula.Logic.Path
                         continue;
 
                     // Walkability is judged by the cell's own user context against the caller's
-                    // context, so the same grid can answer different queries.
-                    if (!neighbor.UserContext.IsWalkable(inUserContext))
+                    // context, so the same grid can answer different queries. The goal is let in
+                    // even where it is not walkable (a noise at a standing obstacle).
+                    if (neighbor != end_node && !neighbor.UserContext.IsWalkable(inUserContext))
                         continue;
                     // Closed cells are already final and are skipped even if this route reaches
                     // them.
