@@ -5,8 +5,8 @@
  * first, so calls on one instance must not overlap. During a search, the open map tracks which
  * nodes are open, the priority queue orders the same nodes by F, the closed map marks cells
  * already expanded, and m_CameFrom records each cell's best predecessor. ReconstructPath walks
- * m_CameFrom back from the goal. Moves go only up, left, right and down, and each cell is asked
- * whether it is walkable in the caller's context.
+ * m_CameFrom back from the goal. Moves go only up, left, right and down, and each cell but the
+ * goal is asked whether it is walkable in the caller's context.
  */
 using System;
 using System.Collections.Generic;
