@@ -40,8 +40,9 @@ namespace Tests.Game
             var copy = Path.Combine(Home, "game");
             foreach (var file in Directory.GetFiles(gameFolder, "*", SearchOption.AllDirectories))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(copy, Path.GetRelativePath(gameFolder, file))));
-                File.Copy(file, Path.Combine(copy, Path.GetRelativePath(gameFolder, file)));
+                var to = Path.Combine(copy, Path.GetRelativePath(gameFolder, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(file, to);
             }
             File.Copy(map, Path.Combine(copy, "Content", "TileMaps", level + ".tmx"), true);
             gameFolder = copy;
